@@ -1,10 +1,8 @@
 using MediatR;
 using Briravan.ELedger.Desktop.Application.Common.Extensions;
-using Briravan.ELedger.Desktop.Application.Common.Genericity;
 using Briravan.ELedger.Desktop.Application.Common.Interfaces;
 using Briravan.ELedger.Desktop.Application.Common.Models;
 using Briravan.ELedger.Desktop.Application.ELedgerQueues.Queries.CheckELedgerData;
-using Briravan.ELedger.Desktop.Application.ELedgerQueues.Validations;
 using Briravan.ELedger.Desktop.Domain.Entities;
 using Briravan.ELedger.Desktop.Domain.ValueObjects;
 using System;

@@ -1,6 +1,5 @@
 using MediatR;
 using Briravan.ELedger.Desktop.Application.Common.Models;
-using Briravan.ELedger.Desktop.Domain.Constants;
 
 namespace Briravan.ELedger.Desktop.Application.ELedgers.Commands.Base;
 

@@ -5,4 +5,4 @@ namespace Briravan.ELedger.Desktop.Application.ELedgers.Commands.CreateJournalSt
 /// <summary>
 /// Carries only the shared stamp request fields; it adds none of its own.
 /// </summary>
-public record CreateJournalStampCommand : CreateStampRequestBase;
+public record CreateJournalStampCommand : CreateStampRequestBase, MediatR.IRequest;

@@ -6,7 +6,6 @@ using Briravan.ELedger.Desktop.Application.Common.Exceptions;
 using Briravan.ELedger.Desktop.Application.Common.Extensions;
 using Briravan.ELedger.Desktop.Application.Common.Interfaces;
 using Briravan.ELedger.Desktop.Application.Common.Models;
-using Briravan.ELedger.CloudAPI.Interfaces;
 using FluentValidation.Results;
 using Briravan.ELedger.Desktop.Application.Constants;
 

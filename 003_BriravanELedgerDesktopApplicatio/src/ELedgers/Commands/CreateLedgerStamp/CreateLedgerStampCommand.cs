@@ -2,12 +2,9 @@ using Briravan.ELedger.Desktop.Application.Common.Interfaces;
 using MediatR;
 using FluentValidation;
 using Briravan.ELedger.Desktop.Application.Common.Exceptions;
-using Briravan.ELedger.Desktop.Application.Common.Interfaces.Authorization;
 using Briravan.ELedger.CloudAPI;
 using Briravan.ELedger.Desktop.Application.ELedgers.Commands.Base;
 using Briravan.ELedger.Desktop.Application.Common.Extensions;
-using Briravan.ELedger.Desktop.Application.Common.Constants;
-using Briravan.ELedger.Desktop.Application.Common.Author;
 
 namespace Briravan.ELedger.Desktop.Application.ELedgers.Commands.CreateLedgerStamp;
 /// <summary>

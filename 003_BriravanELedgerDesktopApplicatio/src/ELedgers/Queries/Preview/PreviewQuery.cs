@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using Briravan.ELedger.Desktop.Application.Common.Constants;
 using Briravan.ELedger.Desktop.Application.Common.Exceptions;
 using Briravan.ELedger.Desktop.Application.Common.Interfaces;
 using Briravan.ELedger.Desktop.Application.Common.Models;
@@ -15,7 +14,6 @@ using Briravan.ELedger.CloudAPI;
 using Briravan.ELedger.Desktop.Application.Common.Extensions;
 using Newtonsoft.Json.Linq;
 using System.Net.Http.Headers;
-using Briravan.ELedger.Desktop.Application.Common.Author;
 using System.Globalization;
 using Briravan.ELedger.Desktop.Application.Constants;
 

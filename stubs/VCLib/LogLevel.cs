@@ -1,0 +1,13 @@
+// Stand-in for the VCLib logging library, which can't be had here: only the LogLevel enum that
+// 005_NativeInterop names.
+namespace VCLib.Common.Logging;
+
+public enum LogLevel
+{
+    Trace,
+    Debug,
+    Information,
+    Warning,
+    Error,
+    Critical
+}
