@@ -22,7 +22,7 @@ namespace Saxon.Ejava.lang
 
     public class StringBuilder
     {
-        private readonly System.Text.StringBuilder sb = new System.Text.StringBuilder();
+        private readonly global::System.Text.StringBuilder sb = new global::System.Text.StringBuilder();
         public StringBuilder() { }
         public StringBuilder(string s) { sb.Append(s); }
         public StringBuilder append(object o) { sb.Append(o); return this; }
@@ -68,4 +68,9 @@ namespace Saxon.Ejava.util
         public void setProperty(string key, string value) => this[key] = value;
         public string getProperty(string key) => TryGetValue(key, out var v) ? v : null;
     }
+}
+
+namespace Saxon.Ejava.util.function
+{
+    public delegate T Supplier<T>();
 }

@@ -4,6 +4,7 @@ using Saxon.Eej.functions;
 using Saxon.Hej.expr;
 using Saxon.Hej.functions;
 using Saxon.Hej.ma.map;
+using KeyValuePair = Saxon.Hej.ma.map.KeyValuePair;
 using Saxon.Hej.om;
 using Saxon.Hej.trans;
 using Saxon.Hej.type;

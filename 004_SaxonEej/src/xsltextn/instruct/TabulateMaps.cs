@@ -12,6 +12,7 @@ using Saxon.Hej.@event;
 using Saxon.Hej.functions;
 using Saxon.Hej.ma.arrays;
 using Saxon.Hej.ma.map;
+using KeyValuePair = Saxon.Hej.ma.map.KeyValuePair;
 using Saxon.Hej.om;
 using Saxon.Hej.trace;
 using Saxon.Hej.trans;

@@ -19,7 +19,6 @@ using Briravan.ELedger.Desktop.Infrastructure.Data.Interceptors;
 using Briravan.ELedger.Desktop.Infrastructure.Localizer;
 using Briravan.ELedger.Desktop.Infrastructure.Services;
 using Briravan.ELedger.Desktop.Infrastructure.Services.DataAccess;
-using SaxonCS;
 using System.Globalization;
 using System.Xml;
 using System.Xml.Schema;

@@ -253,6 +253,7 @@ namespace Briravan.ELedger.CloudAPI
 namespace Briravan.ELedger.CloudAPI
 {
     using System = global::System;
+    using ELedgerQueueSourceType = global::Briravan.ELedger.Desktop.Domain.Enums.ELedgerQueueSourceType;
 
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "14.0.7.0 (NJsonSchema v11.0.0.0 (Newtonsoft.Json v13.0.0.0))")]
     public partial class CreateELedgerQueueCommand

@@ -1,0 +1,69 @@
+// Stand-in for the engine's configuration and platform (Saxon.Hej.Configuration, Saxon.Hej.Version).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Saxon.Hej.@event;
+using Saxon.Hej.lib;
+using Saxon.Hej.om;
+using Saxon.Hej.z;
+
+namespace Saxon.Hej
+{
+    public class Configuration
+    {
+        private readonly NamePool namePool = new NamePool();
+        private readonly ConversionRules conversionRules = new ConversionRules();
+
+        public NamePool getNamePool() => namePool;
+        public ConversionRules getConversionRules() => conversionRules;
+
+        /// <summary>Checks characters as XML 1.0 does.</summary>
+        public IntPredicate getValidCharacterChecker() => IntPredicateLambda.of(Saxon.Hej.serialize.charcode.XMLCharacterData.isValid10);
+
+        /// <summary>The codepoint collation and the HTML ASCII case-blind collation; other names are unknown.</summary>
+        public virtual StringCollator getCollation(string name) => name switch
+        {
+            NamespaceConstant.CODEPOINT_COLLATION_URI => CodepointCollator.getInstance(),
+            NamespaceConstant.HTML5_CASE_BLIND_COLLATION_URI => new AsciiCaseBlindCollator(),
+            _ => null
+        };
+
+        public PipelineConfiguration makePipelineConfiguration() => new PipelineConfiguration(this);
+    }
+
+    public class Platform
+    {
+        /// <summary>Opens a resource that ships in the engine assembly, or null.</summary>
+        public Stream locateResource(string name, List<string> messages)
+            => typeof(Platform).Assembly.GetManifestResourceStream("Saxon.Resources." + name);
+    }
+
+    public static class Version
+    {
+        public static readonly Platform platform = new Platform();
+    }
+}
+
+namespace Saxon.Hej.@event
+{
+    public class PipelineConfiguration
+    {
+        private readonly Configuration config;
+        public PipelineConfiguration(Configuration config) { this.config = config; }
+        public Configuration getConfiguration() => config;
+    }
+}
+
+namespace Saxon.Hej.serialize.charcode
+{
+    public static class XMLCharacterData
+    {
+        public static bool isValid10(int ch)
+            => ch == 0x9 || ch == 0xA || ch == 0xD || (ch >= 0x20 && ch <= 0xD7FF) || (ch >= 0xE000 && ch <= 0xFFFD) || (ch >= 0x10000 && ch <= 0x10FFFF);
+    }
+}
+
+namespace Saxon.Hej.tree.iter
+{
+    public interface AxisIterator : SequenceIterator { }
+}
