@@ -1,7 +1,8 @@
 // Stand-in for the company's cloud service, which can't be had here: the routes that
 // ELedgerCloudAPIClient calls, answered from CloudStore's in-memory state, plus three routes of its
 // own (a queue's source upload, a queue's posted statuses, and the user's e-signature tool).
-// Start: dotnet run --project stubs/CloudApi -- --urls http://127.0.0.1:5080 --data stubs/CloudApi/sample-data.json
+// Start (dotnet run works in the project folder, so the data path is absolute):
+// dotnet run --project stubs/CloudApi -- --urls http://127.0.0.1:5080 --data "$PWD/stubs/CloudApi/sample-data.json"
 using System.Text.Json.Nodes;
 
 var app = WebApplication.CreateBuilder(args).Build();

@@ -29,6 +29,13 @@ namespace Saxon.Hej
         };
 
         public PipelineConfiguration makePipelineConfiguration() => new PipelineConfiguration(this);
+
+        private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+        public T getConfigurationProperty<T>(Saxon.Hej.lib.Feature<T> feature) => properties.TryGetValue(feature.name, out var v) ? (T)v : feature.defaultValue;
+        public void setConfigurationProperty<T>(Saxon.Hej.lib.Feature<T> feature, T value) => properties[feature.name] = value;
+
+        public SerializerFactory getSerializerFactory() => new SerializerFactory();
+        public Saxon.Hej.serialize.SerializationProperties obtainDefaultSerializationProperties() => new Saxon.Hej.serialize.SerializationProperties();
     }
 
     public class Platform
@@ -49,14 +56,17 @@ namespace Saxon.Hej.@event
     public class PipelineConfiguration
     {
         private readonly Configuration config;
+        private Saxon.Hej.expr.XPathContext context;
         public PipelineConfiguration(Configuration config) { this.config = config; }
+        public void setXPathContext(Saxon.Hej.expr.XPathContext context) { this.context = context; }
+        public Saxon.Hej.expr.XPathContext getXPathContext() => context;
         public Configuration getConfiguration() => config;
     }
 }
 
 namespace Saxon.Hej.serialize.charcode
 {
-    public static class XMLCharacterData
+    public static partial class XMLCharacterData
     {
         public static bool isValid10(int ch)
             => ch == 0x9 || ch == 0xA || ch == 0xD || (ch >= 0x20 && ch <= 0xD7FF) || (ch >= 0xE000 && ch <= 0xFFFD) || (ch >= 0x10000 && ch <= 0x10FFFF);

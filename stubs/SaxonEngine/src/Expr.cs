@@ -24,7 +24,9 @@ namespace Saxon.Hej.expr
     {
         private readonly Configuration config;
         private Item contextItem;
-        public XPathContext(Configuration config) { this.config = config; }
+        private Controller controller;
+        public XPathContext(Configuration config) { this.config = config; controller = new Controller(config); }
+        public Controller getController() => controller;
         public Configuration getConfiguration() => config;
         /// <summary>Implicit timezone in minutes: the machine's offset.</summary>
         public int getImplicitTimezone() => (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes;

@@ -23,6 +23,7 @@ namespace Saxon.Impl.Helpers
     public static class MapUtils
     {
         public static V Get<K, V>(IDictionary<K, V> map, K key) => key != null && map.TryGetValue(key, out var v) ? v : default;
+        public static V GetOrDefault<K, V>(IDictionary<K, V> map, K key, V dflt) => key != null && map.TryGetValue(key, out var v) ? v : dflt;
         public static V Put<K, V>(IDictionary<K, V> map, K key, V value)
         {
             map.TryGetValue(key, out var old);
@@ -36,8 +37,30 @@ namespace Saxon.Impl.Helpers
         public static System.Text.Encoding EncodingForName(System.Text.Encoding e) => e;
     }
 
-    public class LineNumberReader : System.IO.StreamReader
+    /// <summary>A reader that counts the lines it has read.</summary>
+    public class LineNumberReader : System.IO.TextReader
     {
-        public LineNumberReader(System.IO.StreamReader reader, int size) : base(reader.BaseStream, reader.CurrentEncoding) { }
+        private readonly System.IO.TextReader reader;
+        private int lineNumber;
+        public LineNumberReader(System.IO.TextReader reader, int size = 8192) { this.reader = reader; }
+        public int getLineNumber() => lineNumber;
+        public override string ReadLine() { var l = reader.ReadLine(); if (l != null) lineNumber++; return l; }
+        public override int Read() => reader.Read();
+        public override int Peek() => reader.Peek();
+        public override void Close() => reader.Close();
+    }
+
+    public static class IOUtils
+    {
+        public static System.IO.TextWriter newOutputStreamWriter(System.IO.Stream stream, string encoding)
+        {
+            try { return new System.IO.StreamWriter(stream, encoding.Equals("UTF-8", StringComparison.OrdinalIgnoreCase) ? new System.Text.UTF8Encoding(false) : System.Text.Encoding.GetEncoding(encoding)); }
+            catch (ArgumentException) { stream.Close(); throw new Saxon.Ejava.io.IOException("Unsupported encoding " + encoding); }
+        }
+    }
+
+    public static class UriUtils
+    {
+        public static Uri Normalize(Uri uri) => new Uri(uri.AbsoluteUri);
     }
 }

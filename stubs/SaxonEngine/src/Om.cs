@@ -82,9 +82,9 @@ namespace Saxon.Hej.om
         NodeInfo getRootNode();
     }
 
-    public class AttributeMap
+    public partial class AttributeMap
     {
-        private readonly List<NodeInfo> list = new List<NodeInfo>();
+        private readonly List<AttributeInfo> list = new List<AttributeInfo>();
         public int size() => list.Count;
     }
 
@@ -204,7 +204,7 @@ namespace Saxon.Hej.om
         public StructuredQName getStructuredQName(int fp) => names[fp - 1024];
     }
 
-    public static class SequenceTool
+    public static partial class SequenceTool
     {
         public static Sequence itemOrEmpty(Item item) => item == null ? EmptySequence.getInstance() : item;
         public static GroundedValue toGroundedValue(SequenceIterator iter) => new SequenceExtent.Of<Item>(Iterate(iter).ToList());
@@ -234,7 +234,7 @@ namespace Saxon.Hej.om
         }
     }
 
-    public abstract class NodeName
+    public abstract partial class NodeName
     {
         public abstract StructuredQName getStructuredQName();
     }

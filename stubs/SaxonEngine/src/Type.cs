@@ -78,13 +78,18 @@ namespace Saxon.Hej.type
         public static NumericType getInstance() => THE_INSTANCE;
     }
 
-    public class AnyFunctionType : ItemType
+    public class AnyFunctionType : FunctionItemType
     {
         private static readonly AnyFunctionType THE_INSTANCE = new AnyFunctionType();
         public static AnyFunctionType getInstance() => THE_INSTANCE;
     }
 
-    public class SpecificFunctionType : ItemType
+    public abstract class FunctionItemType : ItemType
+    {
+        public override Genre getGenre() => Genre.FUNCTION;
+    }
+
+    public class SpecificFunctionType : FunctionItemType
     {
         private readonly SequenceType[] argumentTypes;
         private readonly SequenceType resultType;

@@ -324,5 +324,6 @@ namespace Saxon.Hej.value
         public static bool isAllWhite(UnicodeString s) => s.ToString().All(c => c == ' ' || c == '\t' || c == '\n' || c == '\r');
         public static UnicodeString normalizeWhitespace(UnicodeString s) => new UnicodeString(s.ToString().Replace('\t', ' ').Replace('\n', ' ').Replace('\r', ' '));
         public static string trim(string s) => s?.Trim(' ', '\t', '\n', '\r');
+        public static UnicodeString trim(UnicodeString s) => s == null ? null : new UnicodeString(trim(s.ToString()));
     }
 }

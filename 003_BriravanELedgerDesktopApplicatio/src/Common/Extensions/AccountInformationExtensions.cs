@@ -74,7 +74,7 @@ namespace Briravan.ELedger.Desktop.Application.Common.Extensions
                             EntriesType = new EntriesType()
                             {
                                 contextRef = contextRef,
-                                Value = (entriesType)(contextRef == contextRef.AC ? entriesType.yevmiyedefter : entriesType.buyukdefter)
+                                Value = (entriesType)(contextRef == contextRef.journal_context ? entriesType.yevmiyedefter : entriesType.buyukdefter)
                             },
                             Language = new Language() { contextRef = contextRef, Value = "iso639:tr" },
                             CreationDate = new CreationDate() { contextRef = contextRef, Value = creationDate },
@@ -257,14 +257,14 @@ namespace Briravan.ELedger.Desktop.Application.Common.Extensions
                 });
                 // The comment replaces the empty EntriesComment set in the initializer and names
                 // the branch as well as the ledger kind.
-                var branchComment = $"{defaultComment} {account.FullName}'nin {branch.Name} şubesine ait {(contextRef == contextRef.AC ? "Yevmiye defteri" : "büyük defter")}.";
+                var branchComment = $"{defaultComment} {account.FullName}'nin {branch.Name} şubesine ait {(contextRef == contextRef.journal_context ? "Yevmiye defteri" : "büyük defter")}.";
                 ledgerDocument.Xbrli.AccountingEntries.DocumentInfo.EntriesComment.Value = branchComment;
 
             }
             else
             {
                 // For the central branch the comment names only the account holder.
-                var branchComment = $"{defaultComment} {account.FullName}'ye ait {(contextRef == contextRef.AC ? "Yevmiye defteri" : "büyük defter")}.";
+                var branchComment = $"{defaultComment} {account.FullName}'ye ait {(contextRef == contextRef.journal_context ? "Yevmiye defteri" : "büyük defter")}.";
                 ledgerDocument.Xbrli.AccountingEntries.DocumentInfo.EntriesComment.Value = branchComment;
             }
 

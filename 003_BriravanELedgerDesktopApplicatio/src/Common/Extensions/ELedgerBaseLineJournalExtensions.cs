@@ -144,7 +144,7 @@ public static class ELedgerBaseLineJournalExtensions
             DebitCreditCode = new DebitCreditCode()
             {
                 contextRef = contextRef.journal_context,
-                Value = ebookBaseLine.DebitCreditType == "D" ? debitCreditCode.D : debitCreditCode.A
+                Value = ebookBaseLine.DebitCreditType == "D" ? debitCreditCode.D : debitCreditCode.C
             },
 
             DocumentReference = new DocumentReference()

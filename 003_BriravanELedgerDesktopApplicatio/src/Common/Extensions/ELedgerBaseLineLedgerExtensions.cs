@@ -144,7 +144,7 @@ public static class ELedgerBaseLineLedgerExtensions
             DebitCreditCode = new DebitCreditCode()
             {
                 contextRef = contextRef.ledger_context,
-                Value = eLedgerBaseLine.DebitCreditType == "D" ? debitCreditCode.D : debitCreditCode.A
+                Value = eLedgerBaseLine.DebitCreditType == "D" ? debitCreditCode.D : debitCreditCode.C
             },
 
             DocumentReference = new DocumentReference()

@@ -4,6 +4,7 @@ using Briravan.ELedger.Desktop.Application.Constants;
 using Briravan.ELedger.CloudAPI;
 using Briravan.ELedger.Desktop.Application.ELedgerQueues.Dtos;
 using Briravan.ELedger.Desktop.Application.ELedgerQueues.Commands.CreateELedgerQueue;
+using CreateELedgerQueueCommand = Briravan.ELedger.Desktop.Application.ELedgerQueues.Commands.CreateELedgerQueue.CreateELedgerQueueCommand;
 using Briravan.ELedger.Desktop.Application.Common.Extensions;
 
 namespace Briravan.ELedger.Desktop.Application.ELedgerQueues.Commands.StartELedgerQueueFromCloudSource;

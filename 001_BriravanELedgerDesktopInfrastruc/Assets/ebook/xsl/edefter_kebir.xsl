@@ -1,0 +1,23 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!-- Büyük defter (ledger): schematron rules of a ledger, as XSLT 1.0.
+     Every broken rule writes an Error element; none written means the document passes. -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform" xmlns:xbrli="http://www.xbrl.org/2003/instance" xmlns:gl-cor="http://www.xbrl.org/int/gl/cor/2006-10-25" xmlns:gl-bus="http://www.xbrl.org/int/gl/bus/2006-10-25" xmlns:ds="http://www.w3.org/2000/09/xmldsig#">
+  <xsl:output method="xml" indent="yes"/>
+  <xsl:template match="/">
+    <Errors>
+      <xsl:if test="not(xbrli:xbrl)"><Error>Belgenin kökü xbrli:xbrl değil.</Error></xsl:if>
+      <xsl:apply-templates select="xbrli:xbrl"/>
+    </Errors>
+  </xsl:template>
+  <xsl:template match="xbrli:xbrl">
+    <xsl:variable name="info" select="gl-cor:accountingEntries/gl-cor:documentInfo"/>
+    <xsl:if test="not($info/gl-cor:entriesType = 'buyukdefter')"><Error>Defter türü (entriesType) buyukdefter değil.</Error></xsl:if>
+    <xsl:if test="translate($info/gl-cor:periodCoveredStart, '-', '') &gt; translate($info/gl-cor:periodCoveredEnd, '-', '')"><Error>Dönem başı (periodCoveredStart) dönem sonundan (periodCoveredEnd) sonra.</Error></xsl:if>
+    <xsl:for-each select="gl-cor:accountingEntries/gl-cor:entryHeader">
+      <xsl:variable name="account" select="gl-cor:entryDetail[1]/gl-cor:account/gl-cor:accountMainID"/>
+      <xsl:variable name="net" select="sum(gl-cor:entryDetail[gl-cor:debitCreditCode = 'D']/gl-cor:amount) - sum(gl-cor:entryDetail[gl-cor:debitCreditCode = 'C']/gl-cor:amount)"/>
+      <xsl:if test="gl-cor:entryDetail/gl-cor:account/gl-cor:accountMainID != $account"><Error>Hesap <xsl:value-of select="$account"/>: kaydında başka bir ana hesabın satırı var.</Error></xsl:if>
+      <xsl:if test="round($net * 100) != round((gl-bus:totalDebit - gl-bus:totalCredit) * 100)"><Error>Hesap <xsl:value-of select="$account"/>: totalDebit - totalCredit satırların bakiyesine (<xsl:value-of select="$net"/>) eşit değil.</Error></xsl:if>
+    </xsl:for-each>
+  </xsl:template>
+</xsl:stylesheet>
