@@ -1,7 +1,9 @@
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Text.Json;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Localization;
+using Microsoft.Extensions.Options;
 
 namespace Briravan.ELedger.Desktop.Infrastructure.Localizer;
 
@@ -12,20 +14,30 @@ namespace Briravan.ELedger.Desktop.Infrastructure.Localizer;
 public class JsonStringLocalizerFactory : IStringLocalizerFactory
 {
     private readonly ConcurrentDictionary<string, Dictionary<string, string>> _cultures = new();
+    private readonly CultureInfo _defaultCulture;
+
+    /// <summary>
+    /// A culture without messages (e.g. the invariant culture of a bus consumer's thread, where no
+    /// request set one) falls back to the default request culture.
+    /// </summary>
+    public JsonStringLocalizerFactory(IOptions<RequestLocalizationOptions> options)
+    {
+        _defaultCulture = options.Value.DefaultRequestCulture.UICulture;
+    }
 
     public IStringLocalizer Create(Type resourceSource) => new JsonStringLocalizer(this);
 
     public IStringLocalizer Create(string baseName, string location) => new JsonStringLocalizer(this);
 
     /// <summary>
-    /// The messages of a culture, read once; a culture without a file has none.
+    /// The messages of a culture, read once.
     /// </summary>
     internal Dictionary<string, string> GetMessages(CultureInfo culture) => _cultures.GetOrAdd(culture.Name, name =>
     {
         var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", $"{name}.json");
         return File.Exists(path)
             ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path))
-            : new Dictionary<string, string>();
+            : name == _defaultCulture.Name ? new Dictionary<string, string>() : GetMessages(_defaultCulture);
     });
 }
 

@@ -9,7 +9,7 @@ using Saxon.Hej.z;
 
 namespace Saxon.Hej
 {
-    public class Configuration
+    public partial class Configuration
     {
         private readonly NamePool namePool = new NamePool();
         private readonly ConversionRules conversionRules = new ConversionRules();
@@ -18,7 +18,7 @@ namespace Saxon.Hej
         public ConversionRules getConversionRules() => conversionRules;
 
         /// <summary>Checks characters as XML 1.0 does.</summary>
-        public IntPredicate getValidCharacterChecker() => IntPredicateLambda.of(Saxon.Hej.serialize.charcode.XMLCharacterData.isValid10);
+        public IntPredicateProxy getValidCharacterChecker() => new IntPredicateProxy(IntPredicateLambda.of(Saxon.Hej.serialize.charcode.XMLCharacterData.isValid10));
 
         /// <summary>The codepoint collation and the HTML ASCII case-blind collation; other names are unknown.</summary>
         public virtual StringCollator getCollation(string name) => name switch
@@ -29,6 +29,16 @@ namespace Saxon.Hej
         };
 
         public PipelineConfiguration makePipelineConfiguration() => new PipelineConfiguration(this);
+
+        public Saxon.Hej.expr.TypeChecker getTypeChecker(bool backwardsCompatible) => new Saxon.Hej.expr.TypeChecker();
+
+        /// <summary>Licensed features; this edition has a licence for none.</summary>
+        public static class LicenseFeature
+        {
+            public const int SCHEMA_VALIDATION = 1, ENTERPRISE_XSLT = 2, ENTERPRISE_XQUERY = 4, PROFESSIONAL_EDITION = 8;
+        }
+
+        public virtual bool isLicensedFeature(int feature) => false;
 
         private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
         public T getConfigurationProperty<T>(Saxon.Hej.lib.Feature<T> feature) => properties.TryGetValue(feature.name, out var v) ? (T)v : feature.defaultValue;

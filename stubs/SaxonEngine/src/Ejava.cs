@@ -65,6 +65,11 @@ namespace Saxon.Ejava.io
         public IOException(string message) : base(message) { }
     }
 
+    public class UnsupportedEncodingException : IOException
+    {
+        public UnsupportedEncodingException(string message) : base(message) { }
+    }
+
     public class FileNotFoundException : IOException
     {
         public FileNotFoundException(string message) : base(message) { }
@@ -189,6 +194,7 @@ namespace Saxon.Ejava.util
     public static class Arrays
     {
         public static List<T> asList<T>(params T[] items) => new List<T>(items);
+        public static void fill<T>(T[] a, int from, int to, T value) { for (int i = from; i < to; i++) a[i] = value; }
         public static T[] copyOf<T>(T[] a, int length) { var r = new T[length]; Array.Copy(a, r, Math.Min(length, a.Length)); return r; }
     }
 

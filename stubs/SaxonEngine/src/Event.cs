@@ -52,6 +52,7 @@ namespace Saxon.Hej.om
         public NamespaceUri getNamespaceUri() => getStructuredQName().getNamespaceUri();
         public string getLocalPart() => getStructuredQName().getLocalPart();
         public string getDisplayName() => getStructuredQName().getDisplayName();
+        public bool hasURI(NamespaceUri uri) => getNamespaceUri().Equals(uri);
     }
 }
 

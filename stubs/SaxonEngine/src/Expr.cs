@@ -20,7 +20,7 @@ namespace Saxon.Hej.expr
     }
 
     /// <summary>The dynamic context of an evaluation.</summary>
-    public class XPathContext
+    public partial class XPathContext
     {
         private readonly Configuration config;
         private Item contextItem;
@@ -36,7 +36,7 @@ namespace Saxon.Hej.expr
     }
 
     /// <summary>Static context kept by a function: its base URI and default collation.</summary>
-    public class RetainedStaticContext
+    public partial class RetainedStaticContext
     {
         private readonly Configuration config;
         private string staticBaseUri;
@@ -49,7 +49,7 @@ namespace Saxon.Hej.expr
         public void setDefaultCollationName(string name) { defaultCollationName = name; }
     }
 
-    public abstract class Expression
+    public abstract partial class Expression
     {
         public static readonly IntegerValue MAX_SEQUENCE_LENGTH = new Int64Value(int.MaxValue);
     }

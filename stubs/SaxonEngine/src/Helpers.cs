@@ -7,6 +7,17 @@ namespace Saxon.Impl.Helpers
 {
     public static class Utils
     {
+        public static string intToHexString(int i) => i.ToString("x");
+        public static int unsignedRightShift(int value, int shift) => (int)((uint)value >> shift);
+        private static byte[] slice(byte[] bytes, int offset, int length, bool bigEndian)
+        {
+            var b = new byte[length];
+            Array.Copy(bytes, offset, b, 0, length);
+            if (bigEndian == BitConverter.IsLittleEndian) Array.Reverse(b);
+            return b;
+        }
+        public static double bytesToDouble(byte[] bytes, int offset, bool bigEndian) => BitConverter.ToDouble(slice(bytes, offset, 8, bigEndian), 0);
+        public static float bytesToFloat(byte[] bytes, int offset, bool bigEndian) => BitConverter.ToSingle(slice(bytes, offset, 4, bigEndian), 0);
         public static int ParseInt(string s, int radix = 10)
         {
             try
@@ -35,6 +46,12 @@ namespace Saxon.Impl.Helpers
     public static class StringUtils
     {
         public static System.Text.Encoding EncodingForName(System.Text.Encoding e) => e;
+        public static System.Text.Encoding EncodingForName(string name)
+        {
+            try { return name.Equals("UTF-8", StringComparison.OrdinalIgnoreCase) ? new System.Text.UTF8Encoding(false) : System.Text.Encoding.GetEncoding(name); }
+            catch (ArgumentException) { throw new Saxon.Ejava.io.UnsupportedEncodingException(name); }
+        }
+        public static bool stringEqualsIgnoreCase(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
     }
 
     /// <summary>A reader that counts the lines it has read.</summary>
@@ -55,7 +72,7 @@ namespace Saxon.Impl.Helpers
         public static System.IO.TextWriter newOutputStreamWriter(System.IO.Stream stream, string encoding)
         {
             try { return new System.IO.StreamWriter(stream, encoding.Equals("UTF-8", StringComparison.OrdinalIgnoreCase) ? new System.Text.UTF8Encoding(false) : System.Text.Encoding.GetEncoding(encoding)); }
-            catch (ArgumentException) { stream.Close(); throw new Saxon.Ejava.io.IOException("Unsupported encoding " + encoding); }
+            catch (ArgumentException) { stream.Close(); throw new Saxon.Ejava.io.UnsupportedEncodingException(encoding); }
         }
     }
 

@@ -67,6 +67,8 @@ namespace Saxon.Hej.ma.map
         private readonly bool isExtensible;
         private RecordTest(Field[] fields, bool extensible) { this.fields = fields; isExtensible = extensible; }
         public static RecordTest extensible(Field[] fields) => new RecordTest(fields, true);
+        public RecordTest(IList<string> names, IList<SequenceType> types, IList<string> optionalNames, bool extensible)
+            : this(names.Select((n, i) => new Field(n, types[i], optionalNames.Contains(n))).ToArray(), extensible) { }
         public override Genre getGenre() => Genre.MAP;
 
         public class Field

@@ -28,7 +28,7 @@ namespace Saxon.Hej.lib
 
 namespace Saxon.Hej.expr
 {
-    public class Literal : Expression
+    public partial class Literal : Expression
     {
         private readonly GroundedValue value;
         public Literal(GroundedValue value) { this.value = value; }
@@ -63,7 +63,7 @@ namespace Saxon.Hej.s9api
 namespace Saxon.Hej
 {
     /// <summary>Controls one run of a transformation or query.</summary>
-    public class Controller
+    public partial class Controller
     {
         private readonly Configuration config;
         public Controller(Configuration config) { this.config = config; }

@@ -75,15 +75,21 @@ namespace Saxon.Hej.om
         IEnumerable<NodeInfo> children(NodeTest test);
         string getSystemId();
         TreeInfo getTreeInfo();
+        int getLineNumber();
+        int getColumnNumber();
+        string getAttributeValue(NamespaceUri uri, string local);
     }
 
     public interface TreeInfo
     {
         NodeInfo getRootNode();
+        IEnumerator<string> getUnparsedEntityNames();
     }
 
-    public partial class AttributeMap
+    public partial class AttributeMap : IEnumerable<AttributeInfo>
     {
+        public IEnumerator<AttributeInfo> GetEnumerator() => list.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         private readonly List<AttributeInfo> list = new List<AttributeInfo>();
         public int size() => list.Count;
     }

@@ -17,7 +17,7 @@ namespace Saxon.Eej.functions.qt4
     public class ParseQNameFn : SystemFunction { }
     public class ParseURI : SystemFunction { }
     public class Partition : SystemFunction { }
-    public class Parts : SystemFunction { }
+    public partial class Parts : SystemFunction { }
     public class Replicate : SystemFunction { }
     public class SequenceMatching
     {

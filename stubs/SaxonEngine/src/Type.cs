@@ -18,6 +18,7 @@ namespace Saxon.Hej.type
     public interface SchemaType
     {
         string getName();
+        StructuredQName getStructuredQName() => new StructuredQName("xs", NamespaceUri.SCHEMA, getName());
     }
 
     public interface SimpleType : SchemaType
@@ -34,6 +35,7 @@ namespace Saxon.Hej.type
     {
         public abstract string getName();
         public bool isListType() => false;
+        public StructuredQName getStructuredQName() => new StructuredQName("xs", NamespaceUri.SCHEMA, getName());
     }
 
     public class BuiltInAtomicType : AtomicType

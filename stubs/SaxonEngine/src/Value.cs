@@ -33,6 +33,7 @@ namespace Saxon.Hej.value
         public Genre getGenre() => Genre.ATOMIC;
         public virtual bool effectiveBooleanValue() => getStringValue().Length != 0;
         public virtual bool isNaN() => false;
+        public bool isIdentical(AtomicValue other) => other != null && getPrimitiveType() == other.getPrimitiveType() && getXPathMatchKey(null, 0).Equals(other.getXPathMatchKey(null, 0));
         public bool isUntypedAtomic() => getPrimitiveType() == BuiltInAtomicType.UNTYPED_ATOMIC;
         public IEnumerator<AtomicValue> GetEnumerator() { yield return this; }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -147,6 +148,7 @@ namespace Saxon.Hej.value
         private readonly decimal value;
         public BigDecimalValue(decimal value) { this.value = value; typeLabel = BuiltInAtomicType.DECIMAL; }
         public BigDecimalValue(Singulink.Numerics.BigDecimal value) : this(value.ToDecimal()) { }
+        public BigDecimalValue(double value) : this((decimal)value) { }
         public override decimal getDecimalValue() => value;
         public override double getDoubleValue() => (double)value;
         public override string getStringValue()

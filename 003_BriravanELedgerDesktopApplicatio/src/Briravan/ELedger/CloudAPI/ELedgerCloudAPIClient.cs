@@ -1,5 +1,4 @@
 using System.Text;
-using Briravan.ELedger.CloudAPI.Interfaces;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;
@@ -11,7 +10,7 @@ namespace Briravan.ELedger.CloudAPI;
 /// stubs/CloudApi serves). The bearer token is taken from the given HttpClient; a non-success
 /// status code throws HttpRequestException.
 /// </summary>
-public class ELedgerCloudAPIClient : IELedgerCloudAPIClient
+public class ELedgerCloudAPIClient
 {
     public static readonly JsonSerializerSettings JsonSettings = new()
     {

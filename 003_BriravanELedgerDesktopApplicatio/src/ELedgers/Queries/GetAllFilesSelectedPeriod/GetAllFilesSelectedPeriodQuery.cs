@@ -72,10 +72,10 @@ public class GetAllFilesSelectedPeriodQueryHandler : IRequestHandler<GetAllFiles
         
         var branch = accountInformation.Branches.First( x => x.Id == request.AccountInformationBranchId);
 
-        // Both fallbacks use 1 January of the request year, so a branch without fiscal dates gets
-        // a range whose start and end are the same day, e.g. 01.01.2024-01.01.2024.
+        // A branch without fiscal dates gets the calendar year of the request, e.g.
+        // 01.01.2024-31.12.2024.
         var fiscalYearStartFormat = branch.FiscalYearStart?.DateTime.ConvertToDayMonthYear(".") ?? new DateTime(request.Year, 1, 1).ConvertToDayMonthYear(".");
-        var fiscalYearEndFormat = branch.FiscalYearEnd?.DateTime.ConvertToDayMonthYear(".") ?? new DateTime(request.Year, 1, 1).ConvertToDayMonthYear(".");
+        var fiscalYearEndFormat = branch.FiscalYearEnd?.DateTime.ConvertToDayMonthYear(".") ?? new DateTime(request.Year, 12, 31).ConvertToDayMonthYear(".");
 
         // Entries are grouped as PartyIdentification/start-end/period/, with the period padded to
         // two digits, e.g. period 3 becomes "03".

@@ -1,0 +1,169 @@
+using System.IO.Compression;
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using Briravan.ELedger.Desktop.Application.Common.Extensions;
+using Briravan.ELedger.Desktop.Application.Common.Interfaces;
+using Briravan.ELedger.Desktop.Application.Common.Models;
+using Briravan.ELedger.Desktop.Application.Constants;
+using Microsoft.Extensions.DependencyInjection;
+using static Briravan.ELedger.Desktop.Tests.CheckELedgerDataTests;
+
+namespace Briravan.ELedger.Desktop.Tests;
+
+[CollectionDefinition("cloud")]
+public class CloudCollection : ICollectionFixture<CloudFixture>;
+
+/// <summary>
+/// J1 to J3 and J7: queues posted to the program's endpoints, with the cloud stand-in running.
+/// Each test works on a month of its own, since the stand-in keeps what the program posts.
+/// </summary>
+[Collection("cloud")]
+public class ELedgerQueueTests
+{
+    private readonly CloudFixture _cloud;
+
+    public ELedgerQueueTests(CloudFixture cloud)
+    {
+        _cloud = cloud;
+    }
+
+    /// <summary>
+    /// A source file as a user exports it: the ELedgerBaseLine header, ISO dates, dot decimals.
+    /// </summary>
+    internal static async Task<string> WriteCsv(List<ELedgerBaseLine> lines)
+    {
+        var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "source.csv");
+        var columns = typeof(ELedgerBaseLine).GetProperties().Where(x => !x.GetMethod.IsStatic).ToList();
+        await File.WriteAllLinesAsync(path, lines.Select(line => string.Join(",", columns.Select(c => c.GetValue(line) switch
+        {
+            DateTime date => date.ToString("yyyy-MM-dd"),
+            decimal amount => amount.ToString(System.Globalization.CultureInfo.InvariantCulture),
+            var value => value?.ToString()
+        }))).Prepend(string.Join(",", columns.Select(x => x.Name))));
+        return path;
+    }
+
+    internal static List<ELedgerBaseLine> Month(int period, int entries, int firstCounter = 1) => Enumerable.Range(firstCounter, entries)
+        .SelectMany(i => Entry(i, 100 + i, new DateTime(2024, period, 1 + (i - firstCounter) % 28))).ToList();
+
+    internal async Task<Guid> PostQueue(string path, int period, int lastEntryNumberCounter = 0, string route = "/api/eledger-queues", Guid? id = null)
+    {
+        var queueId = id ?? Guid.NewGuid();
+        var response = await _cloud.CreateClient().PostAsJsonAsync(route, new
+        {
+            Id = queueId,
+            AccountInformationId = CloudFixture.Account,
+            AccountInformationBranchId = CloudFixture.Branch,
+            ELedgerQueueSourceType = "Csv",
+            Year = 2024,
+            Period = period,
+            BeginEnteredDate = new DateTime(2024, period, 1),
+            EndEnteredDate = new DateTime(2024, period, 1).LastDayOfMont(),
+            LastEntryNumberCounter = lastEntryNumberCounter,
+            SourceDocumentPath = path,
+            AccessToken = "test-token"
+        });
+        Assert.Equal(HttpStatusCode.Accepted, response.StatusCode);
+        return queueId;
+    }
+
+    private Task<JsonNode> Status(Guid queueId) => _cloud.WaitFor($"/api/ledger-queues/{queueId}/statuses", x => x.AsArray().Count > 0);
+
+    private Task<JsonNode> Divisions(string kind, int period, int count) =>
+        _cloud.WaitFor($"/api/{kind}?{_cloud.Period(2024, period)}", x => x.AsArray().SelectMany(b => b["divisions"].AsArray()).Count() >= count);
+
+    [Fact]
+    public async Task J1_CsvQueue_IsReadCheckedAndSplit_AndItsStatusReachesTheCloud()
+    {
+        var queueId = await PostQueue(await WriteCsv(Month(1, 5)), 1);
+
+        var status = (await Status(queueId))[0];
+        Assert.Equal("QueueProcessSuccededAndLedgerIsBeingCreated", (string)status["eLedgerQueueStatus"]);
+        Assert.Equal((1, 5), ((int)status["beginEntryNumberCounter"], (int)status["endEntryNumberCounter"]));
+    }
+
+    [Fact]
+    public async Task J1_ABatchWithMistakes_EndsAsBusinessLogicError_WithItsMessages()
+    {
+        var lines = Month(2, 3);
+        lines[0].EnteredBy = "";
+        lines[3].Amount = 1;
+
+        var status = (await Status(await PostQueue(await WriteCsv(lines), 2)))[0];
+
+        Assert.Equal("BusinessLogicError", (string)status["eLedgerQueueStatus"]);
+        var errors = JsonNode.Parse((string)status["businessLogicError"]).AsArray().SelectMany(x => x["Errors"].AsArray()).Select(x => (string)x);
+        Assert.Equal(["Entry 2: debit total 102 and credit total 1 differ.", "Line 1: entered by is empty."], errors);
+        Assert.Empty((await _cloud.Get($"/api/journals?{_cloud.Period(2024, 2)}")).AsArray());
+    }
+
+    [Fact]
+    public async Task J1_AnUnreadableFile_EndsAsDataReadError_WithTheRow()
+    {
+        var path = await WriteCsv(Month(2, 1));
+        await File.AppendAllTextAsync(path, "Ayşe,not-a-date,3,YEV-3,,100,KASA,,,10,D,,,,,,,1234567890\n");
+
+        var status = (await Status(await PostQueue(path, 2)))[0];
+
+        Assert.Equal("DataReadError", (string)status["eLedgerQueueStatus"]);
+        Assert.Equal(4, (int)status["errorRowNumberFromDateReadError"]);
+        Assert.Contains("not-a-date", (string)status["errorRowFromDateReadError"]);
+    }
+
+    [Fact]
+    public async Task J2_J3_JournalAndLedgerDivisions_ArePostedNumbered_AndTheirBooksUploadedValid()
+    {
+        await PostQueue(await WriteCsv(Month(3, 4)), 3);
+
+        var journal = (await Divisions("journals", 3, 1))[0]["divisions"][0];
+        var ledger = (await Divisions("ledgers", 3, 1))[0]["divisions"][0];
+
+        Assert.Equal(("1234567890-202403-Y-000000", "YEV202403000001", 1, 8), ((string)journal["bookPackageName"], (string)journal["uniqueId"], (int)journal["beginLineNumber"], (int)journal["endLineNumber"]));
+        Assert.Equal((410m, 410m, 4, 8), ((decimal)journal["totalDebit"], (decimal)journal["totalCredit"], (int)journal["entryHeaderCount"], (int)journal["lineCount"]));
+        Assert.Equal("1234567890-202403-K-000000", (string)ledger["bookPackageName"]);
+        Assert.Equal((410m, 410m), ((decimal)ledger["totalDebit"], (decimal)ledger["totalCredit"]));
+
+        var books = await WaitForBooks(3, 2);
+        using var scope = _cloud.Services.CreateScope();
+        var xsltService = scope.ServiceProvider.GetRequiredService<IXsltService>();
+        foreach (var (name, content) in books)
+        {
+            var result = (await xsltService.ValidateAsync(new ValidationRequest
+            {
+                Source = content,
+                SchematronValidationType = name.Contains("-Y-") ? SchematronValidationType.YEVMIYE : SchematronValidationType.KEBIR
+            })).Result;
+            Assert.True(result.IsValidSchema && result.IsValidSchematron, name + string.Join("\n", result.SchemaValidationErrors.Concat(result.SchematronValidationErrors)));
+        }
+    }
+
+    /// <summary>
+    /// The books of a month in the stand-in's period zip, unpacked.
+    /// </summary>
+    internal async Task<List<(string Name, byte[] Content)>> WaitForBooks(int period, int count)
+    {
+        for (var i = 0; i < 300; i++)
+        {
+            var zip = await _cloud.Cloud.GetByteArrayAsync($"/api/period-files?{_cloud.Period(2024, period)}");
+            using var archive = new ZipArchive(new MemoryStream(zip));
+            var books = archive.Entries.Select(x => (x.Name, x.Open().ReadSingleFileFromZip())).ToList();
+            if (books.Count >= count) return books;
+            await Task.Delay(100);
+        }
+        throw new TimeoutException();
+    }
+
+    [Fact]
+    public async Task J7_AQueueFromTheCloudsStoredSource_GoesOnAsACsvQueue()
+    {
+        var queueId = Guid.NewGuid();
+        var source = await File.ReadAllBytesAsync(await WriteCsv(Month(4, 2)));
+        (await _cloud.Cloud.PostAsync($"/api/ledger-queues/{queueId}/source", new ByteArrayContent(source))).EnsureSuccessStatusCode();
+
+        await PostQueue(null, 4, route: "/api/eledger-queues/from-cloud-source", id: queueId);
+
+        Assert.Equal("QueueProcessSuccededAndLedgerIsBeingCreated", (string)(await Status(queueId))[0]["eLedgerQueueStatus"]);
+        await Divisions("journals", 4, 1);
+    }
+}
