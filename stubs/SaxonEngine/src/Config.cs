@@ -63,7 +63,7 @@ namespace Saxon.Hej
 
 namespace Saxon.Hej.@event
 {
-    public class PipelineConfiguration
+    public partial class PipelineConfiguration
     {
         private readonly Configuration config;
         private Saxon.Hej.expr.XPathContext context;

@@ -266,7 +266,7 @@ namespace Saxon.Hej.style
         public PackageData getPackageData() => packageData;
     }
 
-    public class CompilerInfo
+    public partial class CompilerInfo
     {
         private string targetEdition = "HE";
         public string getTargetEdition() => targetEdition;

@@ -52,7 +52,7 @@ namespace Saxon.Hej.expr
 
 namespace Saxon.Hej.s9api
 {
-    public class XmlProcessingException
+    public partial class XmlProcessingException
     {
         private readonly XPathException exception;
         public XmlProcessingException(XPathException exception) { this.exception = exception; }

@@ -18,7 +18,7 @@ namespace Saxon.Hej.query
         public string getText() => text;
     }
 
-    public class StaticQueryContext
+    public partial class StaticQueryContext
     {
         private readonly Configuration config;
         public StaticQueryContext(Configuration config) { this.config = config; }

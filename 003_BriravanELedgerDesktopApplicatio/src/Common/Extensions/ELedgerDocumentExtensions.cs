@@ -41,7 +41,7 @@ public static class ELedgerDocumentExtensions
                                 ? null
                                 : new IdentifierAuthorityCode
                                 {
-                                    contextRef = contextRef.ledger_context,
+                                    contextRef = contextRef.journal_context,
                                     Value = "VERGI_DETAYSIZ"
                                 },
                             NumberOfEntries = new NumberOfEntries

@@ -18,8 +18,8 @@ public class TotalCredit
     [XmlText]
     public string ValueText
     {
-        get => Value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
-        set => Value = decimal.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+        get => Value.ToString("0.00");
+        set => Value = decimal.Parse(value);
     }
 
     [XmlAttribute("contextRef")]
