@@ -48,16 +48,16 @@ namespace Saxon.Hej
         public Saxon.Hej.serialize.SerializationProperties obtainDefaultSerializationProperties() => new Saxon.Hej.serialize.SerializationProperties();
     }
 
-    public class Platform
+    public class PlatformConfiguration
     {
         /// <summary>Opens a resource that ships in the engine assembly, or null.</summary>
         public Stream locateResource(string name, List<string> messages)
-            => typeof(Platform).Assembly.GetManifestResourceStream("Saxon.Resources." + name);
+            => typeof(PlatformConfiguration).Assembly.GetManifestResourceStream("Saxon.Resources." + name);
     }
 
     public static class Version
     {
-        public static readonly Platform platform = new Platform();
+        public static readonly PlatformConfiguration platform = new PlatformConfiguration();
     }
 }
 

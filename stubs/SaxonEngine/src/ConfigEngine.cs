@@ -26,6 +26,7 @@ using Saxon.Hej.trans;
 using Saxon.Hej.trans.packages;
 using Saxon.Hej.type;
 using Saxon.Hej.type.javaprim;
+using Saxon.Eej.xsltextn;
 
 namespace Saxon.Hej
 {
@@ -125,7 +126,7 @@ namespace Saxon.Hej
         public virtual XQueryExpression makeXQueryExpression(Expression exp, QueryModule mainModule, bool streaming) => new XQueryExpression(exp?.ToString());
         public virtual RegularExpression compileRegularExpression(UnicodeString regex, string flags, string hostLanguage, IList<string> warnings) => new RegularExpression(regex.ToString(), flags);
         public virtual SlotManager makeSlotManager() => new SlotManager();
-        public virtual SequenceIterator getMultithreadedItemMappingIterator(SequenceIterator @base, ItemMappingFunction action) => new ItemMappingIterator(@base, ItemMapper.of(action.mapItem));
+        public virtual SequenceIterator getMultithreadedItemMappingIterator(SequenceIterator @base, ItemMappingFunction action) => new ItemMappingIterator(@base, action);
         public virtual GroundedValue makeSequenceExtent(Expression expression, int @ref, XPathContext context) => SequenceTool.toGroundedValue(expression.iterate(context));
         public virtual void declareBuiltInExtensionElementNamespaces() { }
         public virtual ContextItemStaticInfo makeContextItemStaticInfo(ItemType itemType, bool maybeUndefined) => new ContextItemStaticInfo(itemType, maybeUndefined);

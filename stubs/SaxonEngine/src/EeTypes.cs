@@ -72,11 +72,6 @@ namespace Saxon.Hej.type.javaprim
     public interface JJ_ResourceResolver { }
 }
 
-namespace Saxon.Hej
-{
-    public class PlatformConfiguration : Platform { }
-
-}
 
 namespace Saxon.Hej.lib
 {
@@ -136,6 +131,7 @@ namespace Saxon.Hej.lib
         private SpaceStrippingRule spaceStrippingRule;
         private InvalidityHandler invalidityHandler;
         private ErrorReporter errorReporter;
+        public void setErrorReporter(ErrorReporter reporter) { errorReporter = reporter; }
         public int getSchemaValidationMode() => validationMode;
         public void setSchemaValidationMode(int mode) { validationMode = mode; }
         public SpaceStrippingRule getSpaceStrippingRule() => spaceStrippingRule;
@@ -298,7 +294,7 @@ namespace Saxon.Hej.expr.parser
         public void setOptimizerOptions(OptimizerOptions options) { this.options = options; }
     }
 
-    public class PathMap
+    public partial class PathMap
     {
         public class PathMapRoot
         {
@@ -471,8 +467,6 @@ namespace Saxon.Api
 
 namespace Saxon.Hej.style
 {
-    public delegate StyleElement ExtensionElementCreator(string localName);
-
     public class StyleNodeFactory
     {
         private readonly Configuration config;
@@ -509,6 +503,7 @@ namespace Saxon.Hej.style
     {
         public override Expression compile(Compilation exec, ComponentDeclaration decl) => null;
         public void compileError(string message, string code) => throw new XPathException(message, code);
+        public Saxon.Hej.pattern.Pattern getMatch() => new Saxon.Hej.pattern.Pattern(AnyItemType.getInstance());
     }
 
     public partial class CompilerInfo
@@ -551,4 +546,9 @@ namespace Saxon.Hej.lib
 namespace Saxon.Hej.expr
 {
     public class PendingUpdateList { }
+}
+
+namespace Saxon.Eej.xsltextn
+{
+    public delegate Saxon.Hej.style.StyleElement ExtensionElementCreator(string localName);
 }

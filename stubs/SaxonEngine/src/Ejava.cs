@@ -25,6 +25,7 @@ namespace Saxon.Ejava.lang
         private readonly global::System.Text.StringBuilder sb = new global::System.Text.StringBuilder();
         public StringBuilder() { }
         public StringBuilder(string s) { sb.Append(s); }
+        public StringBuilder(int capacity) { }
         public StringBuilder append(object o) { sb.Append(o); return this; }
         public StringBuilder appendCodePoint(int cp) { sb.Append(char.ConvertFromUtf32(cp)); return this; }
         public int length() => sb.Length;

@@ -101,6 +101,7 @@ namespace Saxon.Hej.@event
         void characters(UnicodeString chars, Location location, int properties);
         void append(Item item);
         void close();
+        bool usesTypeAnnotations() => false;
     }
 
     /// <summary>Passes every event on to the next receiver.</summary>

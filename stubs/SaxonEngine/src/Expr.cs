@@ -27,6 +27,7 @@ namespace Saxon.Hej.expr
         private Controller controller;
         public XPathContext(Configuration config) { this.config = config; controller = new Controller(config); }
         public Controller getController() => controller;
+        public Saxon.Hej.trans.rules.Rule getCurrentTemplateRule() => null;
         public Configuration getConfiguration() => config;
         /// <summary>Implicit timezone in minutes: the machine's offset.</summary>
         public int getImplicitTimezone() => (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes;
@@ -64,19 +65,17 @@ namespace Saxon.Hej.expr
         }
     }
 
-    public class ItemMapper
+    public class ItemMapper : ItemMappingFunction
     {
-        private readonly Func<Item, Item> f;
-        private ItemMapper(Func<Item, Item> f) { this.f = f; }
+        private ItemMapper(Func<Item, Item> f) : base(f) { }
         public static ItemMapper of(Func<Item, Item> f) => new ItemMapper(f);
-        public Item mapItem(Item item) => f(item);
     }
 
     public class ItemMappingIterator : SequenceIterator
     {
         private readonly SequenceIterator @base;
-        private readonly ItemMapper mapper;
-        public ItemMappingIterator(SequenceIterator @base, ItemMapper mapper) { this.@base = @base; this.mapper = mapper; }
+        private readonly ItemMappingFunction mapper;
+        public ItemMappingIterator(SequenceIterator @base, ItemMappingFunction mapper) { this.@base = @base; this.mapper = mapper; }
         public Item next()
         {
             Item i;
@@ -125,7 +124,7 @@ namespace Saxon.Hej.trans
 
     public class LicenseException : Exception
     {
-        public const int EXPIRED = 1, INVALID = 2, NOT_FOUND = 3, WRONG_FEATURES = 4, CANNOT_READ = 5, WRONG_CONFIGURATION = 6;
+        public const int EXPIRED = 1, INVALID = 2, NOT_FOUND = 3, WRONG_FEATURES = 4, CANNOT_READ = 5, WRONG_CONFIGURATION = 6, OTHER = 7;
         private readonly int reason;
         public LicenseException(string message, int reason) : base(message) { this.reason = reason; }
         public int getReason() => reason;

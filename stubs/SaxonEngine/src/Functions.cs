@@ -256,11 +256,11 @@ namespace Saxon.Hej.functions.hof
 namespace Saxon.Hej.functions.registry
 {
     /// <summary>A library of functions, each entry found by local name and arity.</summary>
-    public abstract class BuiltInFunctionSet
+    public abstract class BuiltInFunctionSet : FunctionLibrary
     {
         public const int ONE = 16384, OPT = 8192, STAR = 57344, PLUS = 49152;
         public const int ABS = 1 << 17, TRA = 1 << 18, INS = 1 << 19, NAV = 1 << 20;
-        public const int CARD0 = 16, LATE = 64, SEQV = 1 << 12, CTRL = 1 << 13;
+        public const int CARD0 = 16, LATE = 64, SEQV = 1 << 12, CTRL = 1 << 13, SIDE = 1 << 9, FOCUS = 1 << 2;
         public static readonly Sequence EMPTY = EmptySequence.getInstance();
 
         private readonly Dictionary<string, Entry> functionTable = new Dictionary<string, Entry>();

@@ -34,6 +34,7 @@ namespace Saxon.Impl.Helpers
     public static class MapUtils
     {
         public static V Get<K, V>(IDictionary<K, V> map, K key) => key != null && map.TryGetValue(key, out var v) ? v : default;
+        public static ISet<K> KeySet<K, V>(IDictionary<K, V> map) => new HashSet<K>(map.Keys);
         public static V GetOrDefault<K, V>(IDictionary<K, V> map, K key, V dflt) => key != null && map.TryGetValue(key, out var v) ? v : dflt;
         public static V Put<K, V>(IDictionary<K, V> map, K key, V value)
         {

@@ -49,6 +49,7 @@ namespace Saxon.Hej.expr
         protected IEnumerable<Operand> operandList(params Operand[] ops) => ops;
         protected IEnumerable<Operand> operandSparseList(params Operand[] ops) => ops.Where(o => o != null);
         public virtual int getIntrinsicDependencies() => 0;
+        public virtual Saxon.Hej.s9api.Location getLocation() => Saxon.Hej.expr.parser.Loc.NONE;
         public virtual int getImplementationMethod() => ITERATE_METHOD;
         public virtual string getExpressionName() => GetType().Name;
         public virtual ItemType getItemType() => AnyItemType.getInstance();
@@ -97,6 +98,7 @@ namespace Saxon.Hej.expr
     public static class ExpressionTool
     {
         public static void copyLocationInfo(Expression from, Expression to) { }
+        public static void clearStreamabilityData(Expression exp) { }
     }
 
     public class RebindingMap { }
@@ -233,7 +235,7 @@ namespace Saxon.Hej.expr.parser
 namespace Saxon.Hej.trace
 {
     /// <summary>Writes an expression tree as nested elements.</summary>
-    public class ExpressionPresenter
+    public partial class ExpressionPresenter
     {
         private readonly System.Text.StringBuilder sb = new System.Text.StringBuilder();
         private readonly Stack<string> open = new Stack<string>();

@@ -22,6 +22,11 @@ namespace Saxon.Hej.lib
         public readonly T defaultValue;
         private Feature(string name, T defaultValue) { this.name = name; this.defaultValue = defaultValue; }
         public static readonly Feature<bool> EXPATH_FILE_DELETE_TEMPORARY_FILES = new Feature<bool>("http://saxon.sf.net/feature/expathFileDeleteTemporaryFiles", false);
+        public static readonly Feature<bool> ALLOW_MULTITHREADING = new Feature<bool>("http://saxon.sf.net/feature/allow-multithreading", false);
+        public static readonly Feature<bool> ASSERTIONS_CAN_SEE_COMMENTS = new Feature<bool>("http://saxon.sf.net/feature/assertionsCanSeeComments", false);
+        public static readonly Feature<bool> STRICT_STREAMABILITY = new Feature<bool>("http://saxon.sf.net/feature/strictStreamability", false);
+        public static readonly Feature<bool> MULTIPLE_SCHEMA_IMPORTS = new Feature<bool>("http://saxon.sf.net/feature/multipleSchemaImports", false);
+        public static readonly Feature<bool> ALLOW_UNRESOLVED_SCHEMA_COMPONENTS = new Feature<bool>("http://saxon.sf.net/feature/allow-unresolved-schema-components", false);
         public static readonly Feature<object> ALLOWED_PROTOCOLS = new Feature<object>("http://saxon.sf.net/feature/allowedProtocols", "all");
     }
 }
@@ -45,6 +50,7 @@ namespace Saxon.Hej.expr
     public class PackageData
     {
         private bool relocatable;
+        public int getLocalLicenseId() => -1;
         public bool isRelocatable() => relocatable;
         public void setRelocatable(bool r) { relocatable = r; }
     }

@@ -25,7 +25,7 @@ namespace Saxon.Hej.om
         void close() { }
     }
 
-    public interface GroundedValue : Sequence
+    public partial interface GroundedValue : Sequence
     {
         int getLength();
         Item itemAt(int n);
@@ -78,6 +78,16 @@ namespace Saxon.Hej.om
         int getLineNumber();
         int getColumnNumber();
         string getAttributeValue(NamespaceUri uri, string local);
+        Saxon.Ejavax.xml.transform.Source asActiveSource() => new NodeSource(this);
+    }
+
+    /// <summary>A node handed on as the source of a document.</summary>
+    public class NodeSource : Saxon.Ejavax.xml.transform.Source
+    {
+        private readonly NodeInfo node;
+        public NodeSource(NodeInfo node) { this.node = node; }
+        public NodeInfo getNode() => node;
+        public string getSystemId() => node.getSystemId();
     }
 
     public interface TreeInfo
@@ -115,12 +125,14 @@ namespace Saxon.Hej.om
         public static readonly NamespaceUri ARRAY_FUNCTIONS = new NamespaceUri("http://www.w3.org/2005/xpath-functions/array");
         public static readonly NamespaceUri ANONYMOUS = new NamespaceUri("http://ns.saxonica.com/anonymous-type");
         public static readonly NamespaceUri SAXON = new NamespaceUri("http://saxon.sf.net/");
+        public static readonly NamespaceUri SAXON6 = new NamespaceUri("http://icl.com/saxon");
         public static readonly NamespaceUri XSLT = new NamespaceUri("http://www.w3.org/1999/XSL/Transform");
         public static readonly NamespaceUri EXPATH_FILE = new NamespaceUri("http://expath.org/ns/file");
         public static readonly NamespaceUri EXPATH_BINARY = new NamespaceUri("http://expath.org/ns/binary");
         public static readonly NamespaceUri IXSL = new NamespaceUri("http://saxonica.com/ns/interactiveXSLT");
         public static readonly NamespaceUri ERR = new NamespaceUri("http://www.w3.org/2005/xqt-errors");
         public bool isEmpty() => uri.Length == 0;
+        public StructuredQName qName(string local) => new StructuredQName("", this, local);
         public UnicodeString toUnicodeString() => new UnicodeString(uri);
         public override string ToString() => uri;
         public bool Equals(NamespaceUri other) => other is not null && other.uri == uri;

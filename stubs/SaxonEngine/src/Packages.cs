@@ -20,8 +20,10 @@ namespace Saxon.Hej.functions
     }
 }
 
-namespace Saxon.Hej.trans.packages
+namespace Saxon.Hej.trans
 {
+    using Saxon.Hej.trans.packages;
+
     public class PackageLoaderHE : IPackageLoader
     {
         /// <summary>Element loaders, by the exported element's name.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for the engine's JSON emitter (Saxon.Hej.serialize.JSONEmitter): writes maps, arrays
 // and atomic values as JSON text into a UnicodeBuilder.
+using System;
 using System.Collections.Generic;
 using System.Text;
 using Saxon.Hej.@event;
@@ -10,13 +11,26 @@ namespace Saxon.Hej.serialize
 {
     public class JSONEmitter
     {
-        private readonly UnicodeBuilder output;
+        private readonly Output output;
         private readonly bool indent;
         private readonly bool escapeSolidus;
         private readonly Stack<bool> first = new Stack<bool>();
         private bool afterKey;
 
-        public JSONEmitter(PipelineConfiguration pipe, UnicodeBuilder output, Saxon.Ejava.util.Properties props)
+        /// <summary>Where the text goes: a UnicodeBuilder or a writer.</summary>
+        private class Output
+        {
+            private readonly Action<string> write;
+            public Output(Action<string> write) { this.write = write; }
+            public Output append(string s) { write(s); return this; }
+            public Output append(char c) { write(c.ToString()); return this; }
+        }
+
+        public JSONEmitter(PipelineConfiguration pipe, System.IO.TextWriter writer, Saxon.Ejava.util.Properties props) : this(props, new Output(writer.Write)) { }
+
+        public JSONEmitter(PipelineConfiguration pipe, UnicodeBuilder buffer, Saxon.Ejava.util.Properties props) : this(props, new Output(s => buffer.append(s))) { }
+
+        private JSONEmitter(Saxon.Ejava.util.Properties props, Output output)
         {
             this.output = output;
             indent = props.getProperty("indent") == "yes";

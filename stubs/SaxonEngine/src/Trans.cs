@@ -36,7 +36,11 @@ namespace Saxon.Hej.functions
 
 namespace Saxon.Hej
 {
-    public class PreparedStylesheet { }
+    public class PreparedStylesheet : Saxon.Hej.expr.instruct.Executable
+    {
+        private Saxon.Hej.style.StylesheetPackage topLevelPackage;
+        public Saxon.Hej.style.StylesheetPackage getTopLevelPackage() => topLevelPackage;
+    }
 
     public partial class Configuration
     {
@@ -46,6 +50,13 @@ namespace Saxon.Hej
     public partial class Controller
     {
         private readonly Saxon.Hej.om.DocumentPool documentPool = new Saxon.Hej.om.DocumentPool();
+        private Saxon.Hej.expr.instruct.Executable executable = new PreparedStylesheet();
+        private Item globalContextItem;
+        public Saxon.Hej.expr.instruct.Executable getExecutable() => executable;
+        public void setExecutable(Saxon.Hej.expr.instruct.Executable e) { executable = e; }
+        public Saxon.Hej.lib.ErrorReporter getErrorReporter() => config.makeErrorReporter();
+        public Item getGlobalContextItem() => globalContextItem;
+        public void setGlobalContextItem(Item item) { globalContextItem = item; }
         public Saxon.Hej.om.DocumentPool getDocumentPool() => documentPool;
     }
 }
@@ -108,7 +119,7 @@ namespace Saxon.Hej.expr
 
 namespace Saxon.Hej.trans
 {
-    public abstract class Mode
+    public abstract partial class Mode
     {
         public static readonly StructuredQName UNNAMED_MODE_NAME = new StructuredQName("xsl", NamespaceUri.XSLT, "unnamed");
         private readonly StructuredQName modeName;

@@ -19,11 +19,16 @@ namespace Saxon.Hej.type
     {
         string getName();
         StructuredQName getStructuredQName() => new StructuredQName("xs", NamespaceUri.SCHEMA, getName());
+        int getFingerprint() => -1;
+        bool isSimpleType() => this is SimpleType;
     }
 
     public interface SimpleType : SchemaType
     {
         bool isListType();
+        bool isNamespaceSensitive() => false;
+        /// <summary>Why the text is not valid for this type, or null; the stand-in checks nothing.</summary>
+        ValidationFailure validateContent(Saxon.Hej.str.UnicodeString value, object resolver, Saxon.Hej.lib.ConversionRules rules) => null;
     }
 
     public interface ComplexType : SchemaType
@@ -36,6 +41,7 @@ namespace Saxon.Hej.type
         public abstract string getName();
         public bool isListType() => false;
         public StructuredQName getStructuredQName() => new StructuredQName("xs", NamespaceUri.SCHEMA, getName());
+        public int getFingerprint() => -1;
     }
 
     public class BuiltInAtomicType : AtomicType
@@ -136,9 +142,11 @@ namespace Saxon.Hej.type
         public static readonly ItemType NODE_TYPE = Saxon.Hej.pattern.AnyNodeTest.getInstance();
     }
 
-    public class SchemaException : Exception
+    public class SchemaException : Saxon.Hej.trans.XPathException
     {
         public SchemaException(string message) : base(message) { }
+        public SchemaException(Saxon.Hej.trans.XPathException cause) : base(cause.Message, cause) { }
+        public Exception getException() => InnerException;
     }
 }
 

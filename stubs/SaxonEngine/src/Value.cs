@@ -321,7 +321,7 @@ namespace Saxon.Hej.value
         public bool effectiveBooleanValue() => false;
     }
 
-    public static class Whitespace
+    public static partial class Whitespace
     {
         public static bool isAllWhite(UnicodeString s) => s.ToString().All(c => c == ' ' || c == '\t' || c == '\n' || c == '\r');
         public static UnicodeString normalizeWhitespace(UnicodeString s) => new UnicodeString(s.ToString().Replace('\t', ' ').Replace('\n', ' ').Replace('\r', ' '));
