@@ -180,6 +180,24 @@ public class CloudStore
         }
     }
 
+    public JsonArray Backups()
+    {
+        lock (_gate) return new JsonArray(_backups.Select(x => x.DeepClone()).ToArray());
+    }
+
+    /// <summary>Changes the given settings of the session account (e.g. onlyBackup).</summary>
+    public JsonNode SetAccount(JsonObject settings)
+    {
+        lock (_gate)
+        {
+            foreach (var (name, value) in settings)
+            {
+                Data["account"][name] = value?.DeepClone();
+            }
+            return Data["account"].DeepClone();
+        }
+    }
+
     public static byte[] Zip(IEnumerable<(string Name, byte[] Content)> entries)
     {
         using var stream = new MemoryStream();

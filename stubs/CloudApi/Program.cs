@@ -1,6 +1,7 @@
 // Stand-in for the company's cloud service, which can't be had here: the routes that
-// ELedgerCloudAPIClient calls, answered from CloudStore's in-memory state, plus three routes of its
-// own (a queue's source upload, a queue's posted statuses, and the user's e-signature tool).
+// ELedgerCloudAPIClient calls, answered from CloudStore's in-memory state, plus routes of its own
+// (a queue's source upload, a queue's posted statuses, the posted backups, the account's settings
+// as the user changes them on the cloud's site, and the user's e-signature tool).
 // Start (dotnet run works in the project folder, so the data path is absolute):
 // dotnet run --project stubs/CloudApi -- --urls http://127.0.0.1:5080 --data "$PWD/stubs/CloudApi/sample-data.json"
 using System.Text.Json.Nodes;
@@ -54,6 +55,8 @@ app.MapPost("/api/journals/report", (JsonObject body) => Found(store.SetReport(b
 app.MapGet("/api/period-files", (Guid accountInformationId, Guid accountInformationBranchId, int year, int period) =>
     Results.File(store.PeriodFiles(accountInformationId, accountInformationBranchId, year, period), "application/zip"));
 app.MapPost("/api/backups", (JsonObject body) => store.AddBackup(body));
+app.MapGet("/api/backups", () => store.Backups());
+app.MapPut("/api/session/account", (JsonObject body) => store.SetAccount(body));
 app.MapPost("/api/e-signature/divisions/{id:guid}", (Guid id, JsonObject body) => Found(store.Sign(id, (string)body["signatureValue"])));
 
 app.Run();

@@ -14,6 +14,7 @@ public class CloudFixture : ProgramFactory
 {
     public static readonly Guid Account = Guid.Parse("11111111-1111-1111-1111-111111111111");
     public static readonly Guid Branch = Guid.Parse("22222222-2222-2222-2222-222222222222");
+    public static readonly Guid OtherBranch = Guid.Parse("33333333-3333-3333-3333-333333333333");
 
     public HttpClient Cloud { get; }
 
@@ -53,6 +54,6 @@ public class CloudFixture : ProgramFactory
         throw new TimeoutException(path);
     }
 
-    public string Period(int year, int period) =>
-        $"accountInformationId={Account}&accountInformationBranchId={Branch}&year={year}&period={period}";
+    public string Period(int year, int period, Guid? branch = null) =>
+        $"accountInformationId={Account}&accountInformationBranchId={branch ?? Branch}&year={year}&period={period}";
 }

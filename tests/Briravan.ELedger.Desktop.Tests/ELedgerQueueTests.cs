@@ -44,22 +44,28 @@ public class ELedgerQueueTests
         return path;
     }
 
-    internal static List<ELedgerBaseLine> Month(int period, int entries, int firstCounter = 1) => Enumerable.Range(firstCounter, entries)
-        .SelectMany(i => Entry(i, 100 + i, new DateTime(2024, period, 1 + (i - firstCounter) % 28))).ToList();
+    internal static List<ELedgerBaseLine> Month(int period, int entries, int firstCounter = 1, int year = 2024) => Enumerable.Range(firstCounter, entries)
+        .SelectMany(i => Entry(i, 100 + i, new DateTime(year, period, 1 + (i - firstCounter) % 28))).ToList();
 
-    internal async Task<Guid> PostQueue(string path, int period, int lastEntryNumberCounter = 0, string route = "/api/eledger-queues", Guid? id = null)
+    /// <summary>
+    /// Posts a queue to the program; branch 3333 has no fiscal year of its own, so a test that
+    /// needs a clean sequence takes it with a year no other test uses.
+    /// </summary>
+    internal async Task<Guid> PostQueue(string path, int period, int lastEntryNumberCounter = 0, string route = "/api/eledger-queues", Guid? id = null,
+        string sourceType = "Csv", Guid? definitionId = null, int year = 2024, Guid? branch = null)
     {
         var queueId = id ?? Guid.NewGuid();
         var response = await _cloud.CreateClient().PostAsJsonAsync(route, new
         {
             Id = queueId,
             AccountInformationId = CloudFixture.Account,
-            AccountInformationBranchId = CloudFixture.Branch,
-            ELedgerQueueSourceType = "Csv",
-            Year = 2024,
+            AccountInformationBranchId = branch ?? CloudFixture.Branch,
+            ELedgerQueueSourceType = sourceType,
+            SourceDefinationId = definitionId,
+            Year = year,
             Period = period,
-            BeginEnteredDate = new DateTime(2024, period, 1),
-            EndEnteredDate = new DateTime(2024, period, 1).LastDayOfMont(),
+            BeginEnteredDate = new DateTime(year, period, 1),
+            EndEnteredDate = new DateTime(year, period, 1).LastDayOfMont(),
             LastEntryNumberCounter = lastEntryNumberCounter,
             SourceDocumentPath = path,
             AccessToken = "test-token"
@@ -68,10 +74,10 @@ public class ELedgerQueueTests
         return queueId;
     }
 
-    private Task<JsonNode> Status(Guid queueId) => _cloud.WaitFor($"/api/ledger-queues/{queueId}/statuses", x => x.AsArray().Count > 0);
+    internal Task<JsonNode> Status(Guid queueId) => _cloud.WaitFor($"/api/ledger-queues/{queueId}/statuses", x => x.AsArray().Count > 0);
 
-    private Task<JsonNode> Divisions(string kind, int period, int count) =>
-        _cloud.WaitFor($"/api/{kind}?{_cloud.Period(2024, period)}", x => x.AsArray().SelectMany(b => b["divisions"].AsArray()).Count() >= count);
+    internal Task<JsonNode> Divisions(string kind, int period, int count, int year = 2024, Guid? branch = null) =>
+        _cloud.WaitFor($"/api/{kind}?{_cloud.Period(year, period, branch)}", x => x.AsArray().SelectMany(b => b["divisions"].AsArray()).Count() >= count);
 
     [Fact]
     public async Task J1_CsvQueue_IsReadCheckedAndSplit_AndItsStatusReachesTheCloud()
@@ -114,17 +120,17 @@ public class ELedgerQueueTests
     [Fact]
     public async Task J2_J3_JournalAndLedgerDivisions_ArePostedNumbered_AndTheirBooksUploadedValid()
     {
-        await PostQueue(await WriteCsv(Month(3, 4)), 3);
+        await PostQueue(await WriteCsv(Month(3, 4, year: 2023)), 3, year: 2023, branch: CloudFixture.OtherBranch);
 
-        var journal = (await Divisions("journals", 3, 1))[0]["divisions"][0];
-        var ledger = (await Divisions("ledgers", 3, 1))[0]["divisions"][0];
+        var journal = (await Divisions("journals", 3, 1, 2023, CloudFixture.OtherBranch))[0]["divisions"][0];
+        var ledger = (await Divisions("ledgers", 3, 1, 2023, CloudFixture.OtherBranch))[0]["divisions"][0];
 
-        Assert.Equal(("1234567890-202403-Y-000000", "YEV202403000001", 1, 8), ((string)journal["bookPackageName"], (string)journal["uniqueId"], (int)journal["beginLineNumber"], (int)journal["endLineNumber"]));
+        Assert.Equal(("1234567890-202303-Y-000000-0007", "YEV202303000001", 1, 8), ((string)journal["bookPackageName"], (string)journal["uniqueId"], (int)journal["beginLineNumber"], (int)journal["endLineNumber"]));
         Assert.Equal((410m, 410m, 4, 8), ((decimal)journal["totalDebit"], (decimal)journal["totalCredit"], (int)journal["entryHeaderCount"], (int)journal["lineCount"]));
-        Assert.Equal("1234567890-202403-K-000000", (string)ledger["bookPackageName"]);
+        Assert.Equal("1234567890-202303-K-000000-0007", (string)ledger["bookPackageName"]);
         Assert.Equal((410m, 410m), ((decimal)ledger["totalDebit"], (decimal)ledger["totalCredit"]));
 
-        var books = await WaitForBooks(3, 2);
+        var books = await WaitForBooks(3, 2, 2023, CloudFixture.OtherBranch);
         using var scope = _cloud.Services.CreateScope();
         var xsltService = scope.ServiceProvider.GetRequiredService<IXsltService>();
         foreach (var (name, content) in books)
@@ -141,11 +147,11 @@ public class ELedgerQueueTests
     /// <summary>
     /// The books of a month in the stand-in's period zip, unpacked.
     /// </summary>
-    internal async Task<List<(string Name, byte[] Content)>> WaitForBooks(int period, int count)
+    internal async Task<List<(string Name, byte[] Content)>> WaitForBooks(int period, int count, int year = 2024, Guid? branch = null)
     {
         for (var i = 0; i < 300; i++)
         {
-            var zip = await _cloud.Cloud.GetByteArrayAsync($"/api/period-files?{_cloud.Period(2024, period)}");
+            var zip = await _cloud.Cloud.GetByteArrayAsync($"/api/period-files?{_cloud.Period(year, period, branch)}");
             using var archive = new ZipArchive(new MemoryStream(zip));
             var books = archive.Entries.Select(x => (x.Name, x.Open().ReadSingleFileFromZip())).ToList();
             if (books.Count >= count) return books;

@@ -7,7 +7,7 @@ namespace Briravan.ELedger.Desktop.Tests;
 
 public class XBRLToCSVTests
 {
-    private const string Journal = """
+    internal const string Journal = """
         <?xml version="1.0" encoding="UTF-8"?>
         <edefter:defter xmlns:edefter="http://www.edefter.gov.tr" xmlns:xbrli="http://www.xbrl.org/2003/instance"
             xmlns:gl-cor="http://www.xbrl.org/int/gl/cor/2006-10-25" xmlns:gl-bus="http://www.xbrl.org/int/gl/bus/2006-10-25">

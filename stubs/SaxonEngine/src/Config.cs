@@ -35,7 +35,7 @@ namespace Saxon.Hej
         /// <summary>Licensed features; this edition has a licence for none.</summary>
         public static class LicenseFeature
         {
-            public const int SCHEMA_VALIDATION = 1, ENTERPRISE_XSLT = 2, ENTERPRISE_XQUERY = 4, PROFESSIONAL_EDITION = 8;
+            public const int PROFESSIONAL_EDITION = 8;
         }
 
         public virtual bool isLicensedFeature(int feature) => false;
@@ -69,7 +69,6 @@ namespace Saxon.Hej.@event
         private Saxon.Hej.expr.XPathContext context;
         public PipelineConfiguration(Configuration config) { this.config = config; }
         public void setXPathContext(Saxon.Hej.expr.XPathContext context) { this.context = context; }
-        public Saxon.Hej.expr.XPathContext getXPathContext() => context;
         public Configuration getConfiguration() => config;
     }
 }

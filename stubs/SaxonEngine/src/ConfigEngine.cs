@@ -32,7 +32,7 @@ namespace Saxon.Hej
 {
     public partial class Configuration
     {
-        public const int XSD10 = 10, XSD11 = 11;
+        public const int XSD11 = 11;
         public static readonly IntSetLookup booleanFeatures = new IntSetLookup();
 
         protected OptimizerOptions optimizerOptions = OptimizerOptions.FULL_HE_OPTIMIZATION;

@@ -62,7 +62,6 @@ namespace Saxon.Ejavax.xml.transform.stream
         private readonly string systemId;
         public StreamSource(Stream stream) { this.stream = stream; }
         public StreamSource(Stream stream, string systemId) { this.stream = stream; this.systemId = systemId; }
-        public Stream getInputStream() => stream;
         public string getSystemId() => systemId;
     }
 }
@@ -126,22 +125,17 @@ namespace Saxon.Hej.lib
     public class ParseOptions
     {
         private int validationMode = Validation.SKIP;
-        private SchemaType topLevelType;
-        private StructuredQName topLevelElement;
-        private SpaceStrippingRule spaceStrippingRule;
-        private InvalidityHandler invalidityHandler;
         private ErrorReporter errorReporter;
         public void setErrorReporter(ErrorReporter reporter) { errorReporter = reporter; }
         public int getSchemaValidationMode() => validationMode;
-        public void setSchemaValidationMode(int mode) { validationMode = mode; }
-        public SpaceStrippingRule getSpaceStrippingRule() => spaceStrippingRule;
-        public SchemaType getTopLevelType() => topLevelType;
-        public StructuredQName getTopLevelElement() => topLevelElement;
+        public SpaceStrippingRule getSpaceStrippingRule() => null;
+        public SchemaType getTopLevelType() => null;
+        public StructuredQName getTopLevelElement() => null;
         public ValidationParams getValidationParams() => null;
         public int getValidationErrorLimit() => int.MaxValue;
         public bool isCheckEntityReferences() => false;
         public bool isContinueAfterValidationErrors() => false;
-        public InvalidityHandler getInvalidityHandler() => invalidityHandler;
+        public InvalidityHandler getInvalidityHandler() => null;
         public ErrorReporter getErrorReporter() => errorReporter;
     }
 
@@ -226,9 +220,8 @@ namespace Saxon.Hej.trans
 
     public class XmlProcessingIncident : XmlProcessingException
     {
-        private bool warning;
         public XmlProcessingIncident(string message, string code, Location location) : base(new XPathException(message, code)) { }
-        public XmlProcessingIncident asWarning() { warning = true; return this; }
+        public XmlProcessingIncident asWarning() { setWarning(true); return this; }
     }
 
     public class SymbolicName
@@ -383,7 +376,6 @@ namespace Saxon.Hej.regex
             if (flags.Contains('x')) options |= System.Text.RegularExpressions.RegexOptions.IgnorePatternWhitespace;
             regex = new System.Text.RegularExpressions.Regex(pattern, options);
         }
-        public bool containsMatch(string input) => regex.IsMatch(input);
     }
 }
 
@@ -420,7 +412,6 @@ namespace Saxon.Hej.@event
     {
         private readonly FilterFactoryFunction f;
         public FilterFactory(FilterFactoryFunction f) { this.f = f; }
-        public Receiver makeFilter(Receiver next) => f(next);
     }
 
     /// <summary>Sends every event to two receivers.</summary>
@@ -483,7 +474,6 @@ namespace Saxon.Hej.style
         private readonly ISet<NamespaceUri> schemaNamespaces = new HashSet<NamespaceUri>();
         public StylesheetPackage(Configuration config) { this.config = config; }
         public Component getComponent(SymbolicName name) => components.TryGetValue(name, out var c) ? c : null;
-        public void addComponent(SymbolicName name, Component c) => components[name] = c;
         public ISet<NamespaceUri> getSchemaNamespaces() => schemaNamespaces;
         public int getHostLanguageVersion() => 30;
         public AccumulatorRegistry getAccumulatorRegistry() => null;

@@ -109,7 +109,6 @@ namespace Saxon.Hej.@event
     {
         protected Receiver nextReceiver;
         public ProxyReceiver(Receiver next) { nextReceiver = next; }
-        public Receiver getNextReceiver() => nextReceiver;
         public virtual PipelineConfiguration getPipelineConfiguration() => nextReceiver.getPipelineConfiguration();
         public virtual void open() => nextReceiver.open();
         public virtual void startDocument(int properties) => nextReceiver.startDocument(properties);
@@ -151,7 +150,6 @@ namespace Saxon.Hej.serialize
         private readonly Saxon.Ejava.util.Properties properties;
         public SerializationProperties() : this(new Saxon.Ejava.util.Properties()) { }
         public SerializationProperties(Saxon.Ejava.util.Properties properties) { this.properties = properties; }
-        public Saxon.Ejava.util.Properties getProperties() => properties;
         public string getProperty(string name) => properties.getProperty(name);
     }
 

@@ -40,14 +40,11 @@ namespace Saxon.Hej.expr
     public partial class RetainedStaticContext
     {
         private readonly Configuration config;
-        private string staticBaseUri;
         private string defaultCollationName = NamespaceConstant.CODEPOINT_COLLATION_URI;
         public RetainedStaticContext(Configuration config) { this.config = config; }
         public Configuration getConfiguration() => config;
-        public void setStaticBaseUri(string uri) { staticBaseUri = uri; }
-        public string getStaticBaseUriString() => staticBaseUri;
+        public string getStaticBaseUriString() => null;
         public string getDefaultCollationName() => defaultCollationName;
-        public void setDefaultCollationName(string name) { defaultCollationName = name; }
     }
 
     public abstract partial class Expression
@@ -95,19 +92,16 @@ namespace Saxon.Hej.trans
     public class XPathException : Exception
     {
         private StructuredQName errorCode;
-        private bool isTypeError;
         public XPathException(string message) : base(message) { }
         public XPathException(string message, string errorCode) : base(message) { setErrorCode(errorCode); }
         public XPathException(Exception cause) : base(cause.Message, cause) { }
         public XPathException(string message, Exception cause) : base(message, cause) { }
         public void setErrorCode(string code) { if (code != null) errorCode = new StructuredQName("err", NamespaceUri.ERR, code); }
         public void setErrorCodeQName(StructuredQName code) { errorCode = code; }
-        public StructuredQName getErrorCodeQName() => errorCode;
         public string getErrorCodeLocalPart() => errorCode?.getLocalPart();
         public XPathException withErrorCode(string code) { setErrorCode(code); return this; }
         public XPathException withXPathContext(Saxon.Hej.expr.XPathContext context) => this;
-        public XPathException asTypeError() { isTypeError = true; return this; }
-        public bool isTypeErrorFlag() => isTypeError;
+        public XPathException asTypeError() => this;
     }
 
     public class UncheckedXPathException : Exception
@@ -124,7 +118,7 @@ namespace Saxon.Hej.trans
 
     public class LicenseException : Exception
     {
-        public const int EXPIRED = 1, INVALID = 2, NOT_FOUND = 3, WRONG_FEATURES = 4, CANNOT_READ = 5, WRONG_CONFIGURATION = 6, OTHER = 7;
+        public const int NOT_FOUND = 3, WRONG_FEATURES = 4, WRONG_CONFIGURATION = 6, OTHER = 7;
         private readonly int reason;
         public LicenseException(string message, int reason) : base(message) { this.reason = reason; }
         public int getReason() => reason;

@@ -84,14 +84,11 @@ namespace Saxon.Hej.functions
         private readonly SystemFunction target;
         private readonly Expression[] arguments;
         public SystemFunctionCall(SystemFunction target, Expression[] arguments) { this.target = target; this.arguments = arguments; }
-        public SystemFunction getTargetFunction() => target;
     }
 
     public abstract class CollatingFunctionFixed : SystemFunction
     {
-        private StringCollator collator;
-        public void setCollator(StringCollator c) { collator = c; }
-        public StringCollator getStringCollator() => collator ?? CodepointCollator.getInstance();
+        public StringCollator getStringCollator() => CodepointCollator.getInstance();
     }
 
     public class CollatingFunctionFree : SystemFunction { }

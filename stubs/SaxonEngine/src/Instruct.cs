@@ -29,7 +29,6 @@ namespace Saxon.Hej.expr
         public Operand(Expression parent, Expression child, OperandRole role) { this.parent = parent; this.child = child; this.role = role; }
         public Expression getChildExpression() => child;
         public void setChildExpression(Expression e) { child = e; }
-        public OperandRole getRole() => role;
         public void typeCheck(ExpressionVisitor visitor, ContextItemStaticInfo contextInfo) { child = child.typeCheck(visitor, contextInfo); }
         public IEnumerator<Operand> GetEnumerator() { yield return this; }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -125,7 +124,6 @@ namespace Saxon.Hej.expr
         private readonly List<Item> items = new List<Item>();
         public override void append(Item item) => items.Add(item);
         public SequenceIterator iterate() => new ListIterator(items);
-        public GroundedValue getSequence() => new SequenceExtent.Of<Item>(items);
     }
 
     public class ContextItemStaticInfo
@@ -272,7 +270,6 @@ namespace Saxon.Hej.style
     {
         private string targetEdition = "HE";
         public string getTargetEdition() => targetEdition;
-        public void setTargetEdition(string edition) { targetEdition = edition; }
     }
 
     public class ComponentDeclaration { }
@@ -280,17 +277,14 @@ namespace Saxon.Hej.style
     /// <summary>An element of a stylesheet; the stand-in builds none from XML and parses no expressions.</summary>
     public abstract class StyleElement
     {
-        private NodeName nodeName;
-        private AttributeMap attributeMap = new AttributeMap(new AttributeInfo[0]);
-        private Configuration config;
-
-        public void initialise(Configuration config, NodeName name, AttributeMap attributes) { this.config = config; nodeName = name; attributeMap = attributes; }
-        public NodeName getNodeName() => nodeName;
-        public AttributeMap attributes() => attributeMap;
-        public Configuration getConfiguration() => config;
+        // The engine builds style elements from a stylesheet tree; the stand-in builds none, so
+        // an element has no name, attributes or configuration of its own.
+        public NodeName getNodeName() => null;
+        public AttributeMap attributes() => new AttributeMap(new AttributeInfo[0]);
+        public Configuration getConfiguration() => null;
 
         public virtual bool isInstruction() => false;
-        public virtual bool isInXsltNamespace() => nodeName != null && nodeName.getNamespaceUri().Equals(NamespaceUri.XSLT);
+        public virtual bool isInXsltNamespace() => false;
         protected internal virtual bool mayContainSequenceConstructor() => true;
         protected internal virtual void prepareAttributes() { }
         public virtual void validate(ComponentDeclaration decl) { }
@@ -300,7 +294,7 @@ namespace Saxon.Hej.style
         public Expression typeCheck(string name, Expression exp) => exp;
         public void compileError(string message) => throw new XPathException(message, "XTSE0010");
         public void compileWarning(string message, string code) { }
-        public void checkUnknownAttribute(NodeName name) => compileError("Attribute " + name.getDisplayName() + " is not allowed on " + nodeName?.getDisplayName());
+        public void checkUnknownAttribute(NodeName name) => compileError("Attribute " + name.getDisplayName() + " is not allowed here");
         public void reportAbsence(string attribute) => compileError("Element must have an @" + attribute + " attribute");
         public void checkEmpty() { }
         public bool processBooleanAttribute(string name, string value) => value.Trim() is "yes" or "true" or "1" ? true

@@ -122,7 +122,6 @@ namespace Saxon.Hej.ma.arrays
     public abstract class ArrayItem : ValueFunctionItem
     {
         public abstract IList<GroundedValue> members();
-        public int arrayLength() => members().Count;
         public GroundedValue get(int index) => members()[index];
         public override Genre getGenre() => Genre.ARRAY;
         public override AtomicSequence atomize()

@@ -38,7 +38,6 @@ namespace Saxon.Hej.expr
         private readonly GroundedValue value;
         public Literal(GroundedValue value) { this.value = value; }
         public static Literal makeLiteral(GroundedValue value) => new Literal(value);
-        public GroundedValue getGroundedValue() => value;
     }
 
     public class ErrorExpression : Expression
@@ -49,10 +48,8 @@ namespace Saxon.Hej.expr
 
     public class PackageData
     {
-        private bool relocatable;
         public int getLocalLicenseId() => -1;
-        public bool isRelocatable() => relocatable;
-        public void setRelocatable(bool r) { relocatable = r; }
+        public bool isRelocatable() => false;
     }
 }
 

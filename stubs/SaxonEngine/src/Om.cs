@@ -86,7 +86,6 @@ namespace Saxon.Hej.om
     {
         private readonly NodeInfo node;
         public NodeSource(NodeInfo node) { this.node = node; }
-        public NodeInfo getNode() => node;
         public string getSystemId() => node.getSystemId();
     }
 
@@ -106,9 +105,7 @@ namespace Saxon.Hej.om
 
     public static class AxisInfo
     {
-        public const int ANCESTOR = 0, ANCESTOR_OR_SELF = 1, ATTRIBUTE = 2, CHILD = 3, DESCENDANT = 4,
-            DESCENDANT_OR_SELF = 5, FOLLOWING = 6, FOLLOWING_SIBLING = 7, NAMESPACE = 8, PARENT = 9,
-            PRECEDING = 10, PRECEDING_SIBLING = 11, SELF = 12;
+        public const int ATTRIBUTE = 2, CHILD = 3, DESCENDANT = 4, DESCENDANT_OR_SELF = 5, SELF = 12;
     }
 
     public sealed class NamespaceUri : IEquatable<NamespaceUri>

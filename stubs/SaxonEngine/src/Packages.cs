@@ -16,7 +16,6 @@ namespace Saxon.Hej.functions
     {
         private readonly List<FunctionLibrary> libraries = new List<FunctionLibrary>();
         public void addFunctionLibrary(FunctionLibrary library) => libraries.Add(library);
-        public IList<FunctionLibrary> getLibraryList() => libraries;
     }
 }
 

@@ -162,12 +162,10 @@ namespace Saxon.Eej.ee.schema
 
     public abstract class Facet
     {
-        private bool isFixedFacet;
         public virtual bool isConstraining() => true;
         public abstract string getName();
         public virtual UnicodeString getValue() => null;
-        public bool isFixed() => isFixedFacet;
-        public void setFixed(bool f) { isFixedFacet = f; }
+        public bool isFixed() => false;
         public virtual void checkFacetRestriction(UserSimpleType type, SimpleType @base, object compiler) { }
         public virtual bool testAtomicValue(AtomicValue value) => true;
         public abstract void serializeFacet(SchemaModelSerializer serializer);

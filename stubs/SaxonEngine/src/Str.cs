@@ -36,8 +36,6 @@ namespace Saxon.Hej.str
         public UnicodeString substring(long start, long end) =>
             new UnicodeString(string.Concat(points().Skip((int)start).Take((int)(end - start)).Select(char.ConvertFromUtf32)));
         public IntIterator codePoints() => new IntArrayIterator(points());
-        public long indexOf(int cp, long from) { var p = points(); for (long i = from; i < p.Length; i++) if (p[i] == cp) return i; return -1; }
-        public UnicodeString tidy() => this;
         public override string ToString() => text;
         public bool Equals(UnicodeString other) => other is not null && other.text == text;
         public override bool Equals(object obj) => obj is UnicodeString u && Equals(u);

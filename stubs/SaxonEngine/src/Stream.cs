@@ -32,7 +32,6 @@ namespace Saxon.Hej.tree.iter
         public ManualIterator(Item item, int position) { current = item; this.position = position; }
         public Item next() => null;
         public Item current_() => current;
-        public int getPosition() => position;
         public ManualIterator getSnapShot(XPathContext context) => new ManualIterator(current, position);
     }
 }

@@ -15,7 +15,6 @@ namespace Saxon.Hej.query
     {
         private readonly string text;
         public XQueryExpression(string text) { this.text = text; }
-        public string getText() => text;
     }
 
     public partial class StaticQueryContext
@@ -38,8 +37,7 @@ namespace Saxon.Hej
 {
     public class PreparedStylesheet : Saxon.Hej.expr.instruct.Executable
     {
-        private Saxon.Hej.style.StylesheetPackage topLevelPackage;
-        public Saxon.Hej.style.StylesheetPackage getTopLevelPackage() => topLevelPackage;
+        public Saxon.Hej.style.StylesheetPackage getTopLevelPackage() => null;
     }
 
     public partial class Configuration
@@ -51,12 +49,9 @@ namespace Saxon.Hej
     {
         private readonly Saxon.Hej.om.DocumentPool documentPool = new Saxon.Hej.om.DocumentPool();
         private Saxon.Hej.expr.instruct.Executable executable = new PreparedStylesheet();
-        private Item globalContextItem;
         public Saxon.Hej.expr.instruct.Executable getExecutable() => executable;
-        public void setExecutable(Saxon.Hej.expr.instruct.Executable e) { executable = e; }
         public Saxon.Hej.lib.ErrorReporter getErrorReporter() => config.makeErrorReporter();
-        public Item getGlobalContextItem() => globalContextItem;
-        public void setGlobalContextItem(Item item) { globalContextItem = item; }
+        public Item getGlobalContextItem() => null;
         public Saxon.Hej.om.DocumentPool getDocumentPool() => documentPool;
     }
 }
@@ -110,10 +105,8 @@ namespace Saxon.Hej.expr
     public partial class XPathContext
     {
         private Saxon.Hej.expr.instruct.ParameterSet tunnelParameters = new Saxon.Hej.expr.instruct.ParameterSet();
-        private Component.M currentMode;
         public Saxon.Hej.expr.instruct.ParameterSet getTunnelParameters() => tunnelParameters;
-        public Component.M getCurrentMode() => currentMode;
-        public void setCurrentMode(Component.M mode) { currentMode = mode; }
+        public Component.M getCurrentMode() => null;
     }
 }
 
@@ -130,10 +123,8 @@ namespace Saxon.Hej.trans
     /// <summary>A mode; the stand-in keeps no template rules.</summary>
     public class SimpleMode : Mode
     {
-        private bool streamable;
         public SimpleMode(StructuredQName modeName) : base(modeName) { }
-        public bool isDeclaredStreamable() => streamable;
-        public void setStreamable(bool s) { streamable = s; }
+        public bool isDeclaredStreamable() => false;
         public virtual void prepareStreamability() { }
         public void computeStreamability() { }
         public void invertStreamableTemplates() { }

@@ -107,8 +107,6 @@ namespace Saxon.Hej.type
             this.argumentTypes = argumentTypes;
             this.resultType = resultType;
         }
-        public SequenceType[] getArgumentTypes() => argumentTypes;
-        public SequenceType getResultType() => resultType;
     }
 
     public class AnyType : ComplexType
@@ -193,8 +191,6 @@ namespace Saxon.Hej.value
         private readonly ItemType primaryType;
         private readonly int cardinality;
         public SequenceType(ItemType primaryType, int cardinality) { this.primaryType = primaryType; this.cardinality = cardinality; }
-        public ItemType getPrimaryType() => primaryType;
-        public int getCardinality() => cardinality;
         public static SequenceType one(ItemType t) => new SequenceType(t, StaticProperty.EXACTLY_ONE);
         public static SequenceType makeSequenceType(ItemType t, int cardinality) => new SequenceType(t, cardinality);
 

@@ -119,8 +119,6 @@ namespace Saxon.Hej.value
         private readonly long value;
         public static readonly Int64Value ZERO = new Int64Value(0);
         public static readonly Int64Value PLUS_ONE = new Int64Value(1);
-        public static readonly Int64Value MINUS_ONE = new Int64Value(-1);
-        public static readonly Int64Value MAX_LONG = new Int64Value(long.MaxValue);
         public Int64Value(long value) { this.value = value; typeLabel = BuiltInAtomicType.INTEGER; }
         public Int64Value(long value, AtomicType type) { this.value = value; typeLabel = type; }
         public static Int64Value makeIntegerValue(long v) => new Int64Value(v);

@@ -8,6 +8,7 @@ using Briravan.ELedger.Desktop.Application.Common.Models;
 using Briravan.ELedger.Desktop.Application.Constants;
 using System.Net.Http.Headers;
 using System.Xml;
+using ValidationException = Briravan.ELedger.Desktop.Application.Common.Exceptions.ValidationException;
 
 namespace Briravan.ELedger.Desktop.Application.ELedgers.Commands.CreateLedgerStamp;
 
