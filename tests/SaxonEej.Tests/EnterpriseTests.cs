@@ -2,10 +2,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Saxon.Eej.config;
 using Saxon.Eej.ee.schema;
+using Saxon.Eej.ee.stream;
+using Saxon.Eej.functions.extfn;
+using Saxon.Eej.trans;
 using Saxon.Eej.xsltextn.instruct;
 using Saxon.Hej.expr;
 using Saxon.Hej.om;
 using Saxon.Hej.trans;
+using Saxon.Hej.tree.util;
 using Saxon.Hej.value;
 using Xunit;
 
@@ -59,16 +63,61 @@ namespace SaxonEej.Tests
             Assert.Throws<LicenseException>(() => config.addSchema(new PreparedSchema(config)));
             Assert.False(config.isLicensedFeature(StandardNames.XSLT_STREAMING));
             Assert.False(config.isStreamabilityEnabled());
-            Assert.Equal("EE", config.getEditionCode());
+            // Without the streaming licence, modes and packages are the PE kinds.
+            Assert.IsType<ModePE>(config.makeMode(new StructuredQName("", NamespaceUri.NULL, "m"), null));
+            Assert.IsType<Saxon.Hej.style.StylesheetPackage>(config.makeStylesheetPackage());
+        }
+    }
+
+    public class SchemaCompilerTests
+    {
+        [Fact]
+        public void CompilerTakesLimitsFromTheConfigurationAndChecksThem()
+        {
+            var compiler = new EnterpriseConfiguration().newSchemaCompiler();
+            Assert.Equal(new[] { 100, 250 }, compiler.getOccurrenceLimits());
+            Assert.Throws<Saxon.Ejava.lang.IllegalArgumentException>(() => compiler.setOccurrenceLimits(0, 5));
+            var name = new StructuredQName("", NamespaceUri.NULL, "invoice");
+            Assert.True(compiler.reportMissingComponent("element", name));
+            Assert.False(compiler.reportMissingComponent("element", name));
+            var e = Assert.Throws<Saxon.Hej.type.SchemaException>(() => compiler.readSchema(Engine.Config.makePipelineConfiguration(), null, "missing.xsd", null));
+            Assert.Contains("missing.xsd", e.Message);
+        }
+    }
+
+    public class PackageLoaderTests
+    {
+        private class Loader : PackageLoaderPE
+        {
+            public Loader(ProfessionalConfiguration config) : base(config) { }
+            public Saxon.Hej.functions.SystemFunction File(string name, int arity) => makeEXPathFileFunction(new StructuredQName("file", NamespaceUri.EXPATH_FILE, name), arity);
+            public Saxon.Hej.functions.SystemFunction Bin(string name, int arity) => makeEXPathBinaryFunction(new StructuredQName("bin", NamespaceUri.EXPATH_BINARY, name), arity);
+            public Saxon.Hej.expr.instruct.UserFunction Function(string flags) => makeFunction(flags);
         }
 
         [Fact]
-        public void OccurrenceLimitsAreChecked()
+        public void LoaderMakesExpathAndMemoFunctions()
         {
-            var config = new EnterpriseConfiguration();
-            config.setOccurrenceLimits(5, 9);
-            Assert.Equal(new[] { 5, 9 }, config.getOccurrenceLimits());
-            Assert.Throws<Saxon.Ejava.lang.IllegalArgumentException>(() => config.setOccurrenceLimits(9, 5));
+            var loader = new Loader(new EnterpriseConfiguration());
+            Assert.IsType<EXPathFileFunctionSet.FileExists>(loader.File("exists", 1));
+            Assert.IsType<EXPathBinaryFunctionSet.BinaryHex>(loader.Bin("hex", 1));
+            Assert.IsType<Saxon.Hej.expr.instruct.MemoFunction>(loader.Function("pm"));
+            Assert.IsNotType<Saxon.Hej.expr.instruct.MemoFunction>(loader.Function("p"));
+        }
+    }
+
+    public class StreamingTests
+    {
+        [Fact]
+        public void ManualGroupIteratorHoldsTheCurrentGroup()
+        {
+            var node = new Orphan(Engine.Config);
+            var group = new ManualGroupIterator(node, 1);
+            group.setCurrentGroup(new SequenceExtent.Of<Item>(new Item[] { new StringValue("x"), node }));
+            group.setCurrentGroupingKey(new StringValue("k"));
+            Assert.True(group.currentGroupContains(node));
+            Assert.False(group.currentGroupContains(new Orphan(Engine.Config)));
+            Assert.Equal("k", group.getCurrentGroupingKey().getStringValue());
         }
     }
 }

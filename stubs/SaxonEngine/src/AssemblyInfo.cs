@@ -1,2 +1,2 @@
-// The EE assembly overrides the engine's protected internal members.
+// Stand-in detail of the engine assembly: the EE assembly overrides its protected internal members.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("SaxonEej")]

@@ -1,4 +1,4 @@
-// Stand-in for the engine's package loader (Saxon.Hej.trans.packages.PackageLoaderHE): the table
+// Stand-in for the engine's package loader (Saxon.Hej.trans.PackageLoaderHE): the table
 // of element loaders that the PE loader adds to, and the hooks it overrides. The stand-in reads
 // no exported package.
 using System;
