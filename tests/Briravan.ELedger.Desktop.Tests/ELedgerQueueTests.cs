@@ -144,6 +144,30 @@ public class ELedgerQueueTests
         }
     }
 
+    [Fact]
+    public async Task J2_J3_ABookFailingItsChecks_MarksTheQueueSchError_AndPostsNothing()
+    {
+        // Balanced entries pass the check, but the entry header's totals are rounded to two
+        // decimals and no longer match the lines' sum of 10.005, which the schematron checks.
+        var queueId = await PostQueue(await WriteCsv([.. Entry(1, 10.005m, new DateTime(2021, 1, 5))]), 1, year: 2021, branch: CloudFixture.OtherBranch);
+
+        var statuses = await _cloud.WaitFor($"/api/ledger-queues/{queueId}/statuses", x => x.AsArray().Any(s => (string)s["kind"] == "journal-status"));
+
+        var journalStatus = statuses.AsArray().Single(x => (string)x["kind"] == "journal-status");
+        Assert.Equal("SchError", (string)journalStatus["queueStatus"]);
+        Assert.NotNull((string)journalStatus["schematronError"]);
+        Assert.Empty((await _cloud.Get($"/api/journals?{_cloud.Period(2021, 1, CloudFixture.OtherBranch)}")).AsArray());
+    }
+
+    [Fact]
+    public async Task J1_AQueueForABranchTheCloudDoesNotKnow_ReportsAndPostsNothing()
+    {
+        var queueId = await PostQueue(await WriteCsv(Month(1, 1, year: 2020)), 1, year: 2020, branch: Guid.NewGuid());
+
+        await Task.Delay(2000);
+        Assert.Empty((await _cloud.Get($"/api/ledger-queues/{queueId}/statuses")).AsArray());
+    }
+
     /// <summary>
     /// The books of a month in the stand-in's period zip, unpacked.
     /// </summary>
