@@ -52,7 +52,7 @@ public class ELedgerQueueTests
     /// needs a clean sequence takes it with a year no other test uses.
     /// </summary>
     internal async Task<Guid> PostQueue(string path, int period, int lastEntryNumberCounter = 0, string route = "/api/eledger-queues", Guid? id = null,
-        string sourceType = "Csv", Guid? definitionId = null, int year = 2024, Guid? branch = null)
+        string sourceType = "Csv", Guid? definitionId = null, int year = 2024, Guid? branch = null, int fromDay = 1, int? toDay = null)
     {
         var queueId = id ?? Guid.NewGuid();
         var response = await _cloud.CreateClient().PostAsJsonAsync(route, new
@@ -64,8 +64,8 @@ public class ELedgerQueueTests
             SourceDefinationId = definitionId,
             Year = year,
             Period = period,
-            BeginEnteredDate = new DateTime(year, period, 1),
-            EndEnteredDate = new DateTime(year, period, 1).LastDayOfMont(),
+            BeginEnteredDate = new DateTime(year, period, fromDay),
+            EndEnteredDate = toDay is int day ? new DateTime(year, period, day) : new DateTime(year, period, 1).LastDayOfMont(),
             LastEntryNumberCounter = lastEntryNumberCounter,
             SourceDocumentPath = path,
             AccessToken = "test-token"

@@ -35,14 +35,7 @@ public class StampBackupPreviewTests
     {
         var before = (await Divisions("journals", period)).Count;
         var path = await WriteCsv(Enumerable.Range(firstCounter, entries).SelectMany(i => Entry(i, 100 + i, new DateTime(2024, period, toDay))).ToList());
-        var response = await _cloud.CreateClient().PostAsJsonAsync("/api/eledger-queues", new
-        {
-            Id = Guid.NewGuid(), AccountInformationId = CloudFixture.Account, AccountInformationBranchId = CloudFixture.Branch,
-            ELedgerQueueSourceType = "Csv", Year = 2024, Period = period, LastEntryNumberCounter = firstCounter - 1,
-            BeginEnteredDate = new DateTime(2024, period, fromDay), EndEnteredDate = new DateTime(2024, period, toDay),
-            SourceDocumentPath = path, AccessToken = "test-token"
-        });
-        Assert.Equal(HttpStatusCode.Accepted, response.StatusCode);
+        await _queues.PostQueue(path, period, firstCounter - 1, fromDay: fromDay, toDay: toDay);
         await _queues.Divisions("journals", period, before + 1);
         await _queues.Divisions("ledgers", period, before + 1);
     }
