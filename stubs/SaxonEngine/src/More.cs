@@ -20,14 +20,14 @@ namespace Saxon.Hej.lib
     {
         public readonly string name;
         public readonly T defaultValue;
-        private Feature(string name, T defaultValue) { this.name = name; this.defaultValue = defaultValue; }
-        public static readonly Feature<bool> EXPATH_FILE_DELETE_TEMPORARY_FILES = new Feature<bool>("http://saxon.sf.net/feature/expathFileDeleteTemporaryFiles", false);
-        public static readonly Feature<bool> ALLOW_MULTITHREADING = new Feature<bool>("http://saxon.sf.net/feature/allow-multithreading", false);
-        public static readonly Feature<bool> ASSERTIONS_CAN_SEE_COMMENTS = new Feature<bool>("http://saxon.sf.net/feature/assertionsCanSeeComments", false);
-        public static readonly Feature<bool> STRICT_STREAMABILITY = new Feature<bool>("http://saxon.sf.net/feature/strictStreamability", false);
-        public static readonly Feature<bool> MULTIPLE_SCHEMA_IMPORTS = new Feature<bool>("http://saxon.sf.net/feature/multipleSchemaImports", false);
-        public static readonly Feature<bool> ALLOW_UNRESOLVED_SCHEMA_COMPONENTS = new Feature<bool>("http://saxon.sf.net/feature/allow-unresolved-schema-components", false);
-        public static readonly Feature<object> ALLOWED_PROTOCOLS = new Feature<object>("http://saxon.sf.net/feature/allowedProtocols", "all");
+        private Feature(string member, T defaultValue) { name = "http://saxon.sf.net/" + member; this.defaultValue = defaultValue; }
+        public static readonly Feature<bool> EXPATH_FILE_DELETE_TEMPORARY_FILES = new Feature<bool>(nameof(EXPATH_FILE_DELETE_TEMPORARY_FILES), false);
+        public static readonly Feature<bool> ALLOW_MULTITHREADING = new Feature<bool>(nameof(ALLOW_MULTITHREADING), false);
+        public static readonly Feature<bool> ASSERTIONS_CAN_SEE_COMMENTS = new Feature<bool>(nameof(ASSERTIONS_CAN_SEE_COMMENTS), false);
+        public static readonly Feature<bool> STRICT_STREAMABILITY = new Feature<bool>(nameof(STRICT_STREAMABILITY), false);
+        public static readonly Feature<bool> MULTIPLE_SCHEMA_IMPORTS = new Feature<bool>(nameof(MULTIPLE_SCHEMA_IMPORTS), false);
+        public static readonly Feature<bool> ALLOW_UNRESOLVED_SCHEMA_COMPONENTS = new Feature<bool>(nameof(ALLOW_UNRESOLVED_SCHEMA_COMPONENTS), false);
+        public static readonly Feature<object> ALLOWED_PROTOCOLS = new Feature<object>(nameof(ALLOWED_PROTOCOLS), "all");
     }
 }
 

@@ -120,13 +120,13 @@ namespace Saxon.Hej.om
         public static readonly NamespaceUri FN = new NamespaceUri("http://www.w3.org/2005/xpath-functions");
         public static readonly NamespaceUri MAP_FUNCTIONS = new NamespaceUri("http://www.w3.org/2005/xpath-functions/map");
         public static readonly NamespaceUri ARRAY_FUNCTIONS = new NamespaceUri("http://www.w3.org/2005/xpath-functions/array");
-        public static readonly NamespaceUri ANONYMOUS = new NamespaceUri("http://ns.saxonica.com/anonymous-type");
+        public static readonly NamespaceUri ANONYMOUS = new NamespaceUri("http://ns.weldelia.com/anonymous-type");
         public static readonly NamespaceUri SAXON = new NamespaceUri("http://saxon.sf.net/");
-        public static readonly NamespaceUri SAXON6 = new NamespaceUri("http://icl.com/saxon");
+        public static readonly NamespaceUri SAXON6 = new NamespaceUri("http://saxon.sf.net/" + nameof(SAXON6));
         public static readonly NamespaceUri XSLT = new NamespaceUri("http://www.w3.org/1999/XSL/Transform");
         public static readonly NamespaceUri EXPATH_FILE = new NamespaceUri("http://expath.org/ns/file");
         public static readonly NamespaceUri EXPATH_BINARY = new NamespaceUri("http://expath.org/ns/binary");
-        public static readonly NamespaceUri IXSL = new NamespaceUri("http://saxonica.com/ns/interactiveXSLT");
+        public static readonly NamespaceUri IXSL = new NamespaceUri("http://weldelia.com/ns/interactiveXSLT");
         public static readonly NamespaceUri ERR = new NamespaceUri("http://www.w3.org/2005/xqt-errors");
         public bool isEmpty() => uri.Length == 0;
         public StructuredQName qName(string local) => new StructuredQName("", this, local);

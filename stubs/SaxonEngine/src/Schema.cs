@@ -160,18 +160,6 @@ namespace Saxon.Eej.ee.schema
         public SimpleType getSimpleType() => type;
     }
 
-    public abstract class Facet
-    {
-        public virtual bool isConstraining() => true;
-        public abstract string getName();
-        public virtual UnicodeString getValue() => null;
-        public bool isFixed() => false;
-        public virtual void checkFacetRestriction(UserSimpleType type, SimpleType @base, object compiler) { }
-        public virtual bool testAtomicValue(AtomicValue value) => true;
-        public abstract void serializeFacet(SchemaModelSerializer serializer);
-        public abstract FunctionItem getFacetAsFunctionItem();
-    }
-
     /// <summary>An XPath assertion in a schema: a compiled condition and the variable that holds the value.</summary>
     public class Assertion
     {

@@ -64,7 +64,7 @@ namespace Saxon.Eej.ee.schema {
         /// Left empty, so no restriction rule is enforced between this facet and the base type's
         /// facets.
         /// </summary>
-        public override void checkFacetRestriction(UserSimpleType type, SimpleType @base, object compiler) {
+        public override void checkFacetRestriction(UserSimpleType type, SimpleType @base, SchemaCompiler compiler) {
         }
 
         /// <summary>
