@@ -83,7 +83,7 @@ namespace Saxon.Hej.lib
 
     public static class FeatureIndex
     {
-        public static FeatureData getData(int code) => new FeatureData(code, "http://saxon.sf.net/" + typeof(FeatureCode).GetFields().First(f => (int)f.GetRawConstantValue() == code).Name);
+        public static FeatureData getData(int code) => new FeatureData(code, NamespaceUri.SAXON + typeof(FeatureCode).GetFields().First(f => (int)f.GetRawConstantValue() == code).Name);
     }
 
     public static class FeatureCode

@@ -20,7 +20,7 @@ namespace Saxon.Hej.lib
     {
         public readonly string name;
         public readonly T defaultValue;
-        private Feature(string member, T defaultValue) { name = "http://saxon.sf.net/" + member; this.defaultValue = defaultValue; }
+        private Feature(string member, T defaultValue) { name = NamespaceUri.SAXON + member; this.defaultValue = defaultValue; }
         public static readonly Feature<bool> EXPATH_FILE_DELETE_TEMPORARY_FILES = new Feature<bool>(nameof(EXPATH_FILE_DELETE_TEMPORARY_FILES), false);
         public static readonly Feature<bool> ALLOW_MULTITHREADING = new Feature<bool>(nameof(ALLOW_MULTITHREADING), false);
         public static readonly Feature<bool> ASSERTIONS_CAN_SEE_COMMENTS = new Feature<bool>(nameof(ASSERTIONS_CAN_SEE_COMMENTS), false);

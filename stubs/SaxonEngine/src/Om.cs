@@ -122,7 +122,7 @@ namespace Saxon.Hej.om
         public static readonly NamespaceUri ARRAY_FUNCTIONS = new NamespaceUri("http://www.w3.org/2005/xpath-functions/array");
         public static readonly NamespaceUri ANONYMOUS = new NamespaceUri("http://ns.weldelia.com/anonymous-type");
         public static readonly NamespaceUri SAXON = new NamespaceUri("http://saxon.sf.net/");
-        public static readonly NamespaceUri SAXON6 = new NamespaceUri("http://saxon.sf.net/" + nameof(SAXON6));
+        public static readonly NamespaceUri SAXON6 = new NamespaceUri(SAXON + nameof(SAXON6));
         public static readonly NamespaceUri XSLT = new NamespaceUri("http://www.w3.org/1999/XSL/Transform");
         public static readonly NamespaceUri EXPATH_FILE = new NamespaceUri("http://expath.org/ns/file");
         public static readonly NamespaceUri EXPATH_BINARY = new NamespaceUri("http://expath.org/ns/binary");

@@ -113,7 +113,7 @@ namespace Saxon.Hej.type
         private readonly System.Type type;
         private JavaExternalObjectType(System.Type type) { this.type = type; }
         public static JavaExternalObjectType of(System.Type type) => new JavaExternalObjectType(type);
-        public static StructuredQName classNameToQName(string className) => new StructuredQName("jt", NamespaceUri.of("http://saxon.sf.net/" + nameof(JavaExternalObjectType)), className);
+        public static StructuredQName classNameToQName(string className) => new StructuredQName("jt", NamespaceUri.of(NamespaceUri.SAXON + nameof(JavaExternalObjectType)), className);
         public override Genre getGenre() => Genre.EXTERNAL;
     }
 
