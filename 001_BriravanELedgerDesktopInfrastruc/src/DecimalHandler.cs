@@ -28,11 +28,7 @@ public class DecimalHandler : SqlMapper.TypeHandler<decimal>
             return d;
         var culture = new CultureInfo("en-US");
         culture.NumberFormat.NumberDecimalSeparator = _decimalSeperator;
-        // Changes the calling thread's culture. decimal.Parse then reads the separator through
-        // CultureInfo.CurrentCulture.
-        Thread.CurrentThread.CurrentCulture = culture;
-        Thread.CurrentThread.CurrentUICulture = culture;
 
-        return decimal.Parse(value.ToString()!, CultureInfo.CurrentCulture);
+        return decimal.Parse(Convert.ToString(value, culture)!, culture);
     }
 }

@@ -110,6 +110,17 @@ public class CheckELedgerDataTests : IClassFixture<ProgramFactory>
             await Errors(Query(data), culture));
     }
 
+    [Fact]
+    public async Task ASubAccountWithoutAMainAccount_IsReportedByTheMainAccountCheck()
+    {
+        var data = Entry(1);
+        data[0].MainAccountCode = null;
+        data[0].SubAccountCode = "100.01";
+        data[0].SubAccountDescription = "TL Kasa";
+
+        Assert.Equal([("MainAccountCode", "Line 1: the main account code must be three characters.")], await Errors(Query(data)));
+    }
+
     [Theory]
     [InlineData("en-US")]
     [InlineData("tr-TR")]
@@ -149,7 +160,7 @@ public class CheckELedgerDataTests : IClassFixture<ProgramFactory>
                 "Entry 6: debit total 0 and credit total 100 differ.",
                 "Line 3: entered date is empty.",
                 "Line 13: document type letter is not supported.",
-                "The sub account code does not start with the main account code: { Index = 17, MainAccountCode = 100, SubAccountCode = 120.01 }.",
+                "Line 17: sub account code 120.01 does not start with main account code 100.",
                 "Line 19: document date is empty.",
                 "Line 21: the document type 'other' needs a description.",
                 "Line 24: the amount must be greater than zero."

@@ -2,10 +2,16 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
+using System.Xml.Linq;
+using Briravan.ELedger.CloudAPI;
 using Briravan.ELedger.Desktop.Application.Common.Extensions;
 using Briravan.ELedger.Desktop.Application.Common.Interfaces;
 using Briravan.ELedger.Desktop.Application.Common.Models;
 using Briravan.ELedger.Desktop.Application.Constants;
+using Briravan.ELedger.Desktop.Application.ELedgerQueues.Dtos;
+using Briravan.ELedger.Desktop.Application.ELedgerQueues.IntegrationEvents;
+using Briravan.ELedger.Desktop.Application.ELedgerQueues.Queries.ELedgerQueueSplitChunk;
+using MassTransit;
 using Microsoft.Extensions.DependencyInjection;
 using static Briravan.ELedger.Desktop.Tests.CheckELedgerDataTests;
 
@@ -120,17 +126,23 @@ public class ELedgerQueueTests
     [Fact]
     public async Task J2_J3_JournalAndLedgerDivisions_ArePostedNumbered_AndTheirBooksUploadedValid()
     {
-        await PostQueue(await WriteCsv(Month(3, 4, year: 2023)), 3, year: 2023, branch: CloudFixture.OtherBranch);
+        // Entry 3 has three lines, which keep their order in the journal.
+        var lines = Month(3, 4, year: 2023);
+        lines[5].Amount = 50;
+        lines.Insert(6, Line(3, "C", 53, new DateTime(2023, 3, 3)));
+        await PostQueue(await WriteCsv(lines), 3, year: 2023, branch: CloudFixture.OtherBranch);
 
         var journal = (await Divisions("journals", 3, 1, 2023, CloudFixture.OtherBranch))[0]["divisions"][0];
         var ledger = (await Divisions("ledgers", 3, 1, 2023, CloudFixture.OtherBranch))[0]["divisions"][0];
 
-        Assert.Equal(("1234567890-202303-Y-000000-0007", "YEV202303000001", 1, 8), ((string)journal["bookPackageName"], (string)journal["uniqueId"], (int)journal["beginLineNumber"], (int)journal["endLineNumber"]));
-        Assert.Equal((410m, 410m, 4, 8), ((decimal)journal["totalDebit"], (decimal)journal["totalCredit"], (int)journal["entryHeaderCount"], (int)journal["lineCount"]));
+        Assert.Equal(("1234567890-202303-Y-000000-0007", "YEV202303000001", 1, 9), ((string)journal["bookPackageName"], (string)journal["uniqueId"], (int)journal["beginLineNumber"], (int)journal["endLineNumber"]));
+        Assert.Equal((410m, 410m, 4, 9), ((decimal)journal["totalDebit"], (decimal)journal["totalCredit"], (int)journal["entryHeaderCount"], (int)journal["lineCount"]));
         Assert.Equal("1234567890-202303-K-000000-0007", (string)ledger["bookPackageName"]);
         Assert.Equal((410m, 410m), ((decimal)ledger["totalDebit"], (decimal)ledger["totalCredit"]));
 
         var books = await WaitForBooks(3, 2, 2023, CloudFixture.OtherBranch);
+        var thirdEntry = XDocument.Load(new MemoryStream(books.Single(x => x.Name.Contains("-Y-")).Content)).Descendants().Where(x => x.Name.LocalName == "entryHeader").ElementAt(2);
+        Assert.Equal(["103", "50", "53"], thirdEntry.Descendants().Where(x => x.Name.LocalName == "amount").Select(x => x.Value));
         using var scope = _cloud.Services.CreateScope();
         var xsltService = scope.ServiceProvider.GetRequiredService<IXsltService>();
         foreach (var (name, content) in books)
@@ -195,5 +207,53 @@ public class ELedgerQueueTests
 
         Assert.Equal("QueueProcessSuccededAndLedgerIsBeingCreated", (string)(await Status(queueId))[0]["eLedgerQueueStatus"]);
         await Divisions("journals", 4, 1);
+
+        // A stored workbook is read as one, by the extension of the queue's source.
+        var workbookQueueId = Guid.NewGuid();
+        (await _cloud.Cloud.PostAsync($"/api/ledger-queues/{workbookQueueId}/source", new ByteArrayContent(await File.ReadAllBytesAsync(SourcesTests.WriteExcel(Month(6, 2, year: 2022)))))).EnsureSuccessStatusCode();
+        await PostQueue("march.xlsx", 6, route: "/api/eledger-queues/from-cloud-source", id: workbookQueueId, year: 2022, branch: CloudFixture.OtherBranch);
+        Assert.Equal("QueueProcessSuccededAndLedgerIsBeingCreated", (string)(await Status(workbookQueueId))[0]["eLedgerQueueStatus"]);
+    }
+
+    [Fact]
+    public async Task J2_J3_APartWithNoLines_IsPostedAsAnEmptyDivision()
+    {
+        var part = new ELedgerQueueSplitChunkResponse { PartNumber = 1, FilePath = await WriteCsv([]), BeginDate = new DateTime(2024, 11, 1), EndDate = new DateTime(2024, 11, 30) };
+        var queue = new ELedgerQueueDto
+        {
+            Id = Guid.NewGuid(), AccountInformationId = CloudFixture.Account, AccountInformationBranchId = CloudFixture.Branch, Year = 2024, Period = 11,
+            BeginEnteredDate = part.BeginDate, EndEnteredDate = part.EndDate, AccessToken = "test-token"
+        };
+        using var scope = _cloud.Services.CreateScope();
+
+        await scope.ServiceProvider.GetRequiredService<IIntegrationEventPublisher>().Publish(new ELedgerQueueReadedAndAnalyzedIntegrationEvent([part], queue.Id, queue));
+
+        foreach (var kind in new[] { "journals", "ledgers" })
+        {
+            var division = (await Divisions(kind, 11, 1))[0]["divisions"][0];
+            Assert.Equal((true, 0, 0, 0), ((bool)division["isEmpty"], (int)division["lineCount"], (int)division["beginEntryNumberCounter"], (int)division["endEntryNumberCounter"]));
+        }
+    }
+
+    [Fact]
+    public async Task J2_J3_ABookThatCannotBeUploaded_FaultsItsMessage()
+    {
+        var journalFault = new TaskCompletionSource();
+        var ledgerFault = new TaskCompletionSource();
+        var endpoint = _cloud.Services.GetRequiredService<IBus>().ConnectReceiveEndpoint("upload-faults", e =>
+        {
+            e.Handler<Fault<JournalDivisionCreatedIntegrationEvent>>(_ => Task.FromResult(journalFault.TrySetResult()));
+            e.Handler<Fault<LedgerDivisionCreatedIntegrationEvent>>(_ => Task.FromResult(ledgerFault.TrySetResult()));
+        });
+        await endpoint.Ready;
+        List<CreateDivisionResponse> divisions = [new() { Id = Guid.NewGuid(), BookLocalLocation = "/nowhere/book.xml", PackageName = "book" }];
+        using var scope = _cloud.Services.CreateScope();
+        var publisher = scope.ServiceProvider.GetRequiredService<IIntegrationEventPublisher>();
+
+        await publisher.Publish(new JournalDivisionCreatedIntegrationEvent { Divisions = divisions, AccountInformationId = CloudFixture.Account, AccessToken = "test-token" });
+        await publisher.Publish(new LedgerDivisionCreatedIntegrationEvent { Divisions = divisions, AccountInformationId = CloudFixture.Account, AccessToken = "test-token" });
+
+        await Task.WhenAll(journalFault.Task, ledgerFault.Task).WaitAsync(TimeSpan.FromSeconds(30));
+        await endpoint.ReceiveEndpoint.Stop();
     }
 }

@@ -33,8 +33,10 @@ public class SourcesTests
         return (await _queues.Divisions("journals", period, 1, year, CloudFixture.OtherBranch))[0]["divisions"][0];
     }
 
-    [Fact]
-    public async Task J4_AnExcelQueue_ReadsDateCellsAndTextDates_IntoDivisions()
+    /// <summary>
+    /// A workbook of the lines in the default column order; entry 2's dates are written as text.
+    /// </summary>
+    internal static string WriteExcel(List<ELedgerBaseLine> lines)
     {
         var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "january.xlsx");
         using (var workbook = new XLWorkbook())
@@ -43,7 +45,7 @@ public class SourcesTests
             var columns = typeof(ELedgerBaseLine).GetProperties().Where(x => !x.GetMethod.IsStatic).ToList();
             columns.ForEach(x => sheet.Cell(1, columns.IndexOf(x) + 1).Value = x.Name);
             var row = 2;
-            foreach (var line in ELedgerQueueTests.Month(1, 2, year: 2022))
+            foreach (var line in lines)
             {
                 foreach (var column in columns)
                 {
@@ -61,8 +63,13 @@ public class SourcesTests
             }
             workbook.SaveAs(path);
         }
+        return path;
+    }
 
-        var journal = await Journal(await _queues.PostQueue(path, 1, year: 2022, branch: CloudFixture.OtherBranch), 1);
+    [Fact]
+    public async Task J4_AnExcelQueue_ReadsDateCellsAndTextDates_IntoDivisions()
+    {
+        var journal = await Journal(await _queues.PostQueue(WriteExcel(ELedgerQueueTests.Month(1, 2, year: 2022)), 1, year: 2022, branch: CloudFixture.OtherBranch), 1);
 
         Assert.Equal((4, 203m, new DateTimeOffset(2022, 1, 1, 0, 0, 0, TimeSpan.Zero)), ((int)journal["lineCount"], (decimal)journal["totalDebit"], (DateTimeOffset)journal["periodCoveredStart"]));
     }
@@ -113,26 +120,31 @@ public class SourcesTests
     }
 
     [Fact]
-    public async Task J8_RunQuery_ReturnsTheRows()
+    public async Task J8_RunQuery_ReturnsTheRows_WhileAnotherReadWithOtherFormatsRuns()
     {
         await InsertErpLines(4);
 
-        var result = await (await _cloud.CreateClient().PostAsJsonAsync("/api/run-query", new
+        async Task<JsonNode> Run(string enteredDate, string amount, string dateFormat, string decimalSeperator) => await (await _cloud.CreateClient().PostAsJsonAsync("/api/run-query", new
         {
             DatabaseProvider = "FIREBIRD",
             ConnectionString,
-            QueryScript = "SELECT ENTERED_DATE AS EnteredDate, ENTRY_NUMBER_COUNTER AS EntryNumberCounter, AMOUNT AS Amount FROM LEDGER_LINES WHERE EXTRACT(YEAR FROM BOOKED_ON) = @Year AND EXTRACT(MONTH FROM BOOKED_ON) = @Period",
+            QueryScript = $"SELECT {enteredDate} AS EnteredDate, ENTRY_NUMBER_COUNTER AS EntryNumberCounter, {amount} AS Amount FROM LEDGER_LINES WHERE EXTRACT(YEAR FROM BOOKED_ON) = @Year AND EXTRACT(MONTH FROM BOOKED_ON) = @Period",
             BeginEnteredDate = new DateTime(2022, 4, 1),
             EndEnteredDate = new DateTime(2022, 4, 30),
             Year = 2022,
             Period = 4,
-            DateFormat = "dd.MM.yyyy",
-            DecimalSeperator = ","
+            DateFormat = dateFormat,
+            DecimalSeperator = decimalSeperator
         })).Content.ReadFromJsonAsync<JsonNode>();
 
-        Assert.True((bool)result["succeeded"]);
-        Assert.Equal([("2022-04-05T00:00:00", 1, 100.50m), ("2022-04-05T00:00:00", 1, 100.50m), ("2022-04-05T00:00:00", 2, 200.25m), ("2022-04-05T00:00:00", 2, 200.25m)],
-            result["data"].AsArray().Select(x => ((string)x["enteredDate"], (int)x["entryNumberCounter"], (decimal)x["amount"])));
+        var results = await Task.WhenAll(Run("ENTERED_DATE", "AMOUNT", "dd.MM.yyyy", ","), Run("CAST(BOOKED_ON AS VARCHAR(10))", "REPLACE(AMOUNT, ',', '.')", "yyyy-MM-dd", "."));
+
+        Assert.All(results, result =>
+        {
+            Assert.True((bool)result["succeeded"], (string)result["message"]);
+            Assert.Equal([("2022-04-05T00:00:00", 1, 100.50m), ("2022-04-05T00:00:00", 1, 100.50m), ("2022-04-05T00:00:00", 2, 200.25m), ("2022-04-05T00:00:00", 2, 200.25m)],
+                result["data"].AsArray().Select(x => ((string)x["enteredDate"], (int)x["entryNumberCounter"], (decimal)x["amount"])));
+        });
     }
 
     [Fact]

@@ -1,7 +1,9 @@
+using System.Globalization;
 using Briravan.ELedger.Desktop.Application.Common.Exceptions;
 using Briravan.ELedger.Desktop.Application.Common.Interfaces;
 using Briravan.ELedger.Desktop.Application.Common.Models;
 using Briravan.ELedger.Desktop.Application.ELedgerQueues.Queries.ELedgerQueueSplitChunk;
+using Briravan.ELedger.Desktop.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;
 using static Briravan.ELedger.Desktop.Tests.CheckELedgerDataTests;
 
@@ -52,12 +54,17 @@ public class SplitAndCsvTests : IClassFixture<ProgramFactory>
         var path = await Write(
             "# exported by the ERP",
             "1234567890;;;04.03.2024;A-1;;invoice;D;1234,56;TL Kasa;100.01;KASA;100;Satış;YEV-7;7;05.03.2024;Ayşe");
+        var culture = CultureInfo.CurrentCulture;
 
         var line = (await _csvOperation.ReadFromCsvAsync<ELedgerBaseLine>(path, Reversed, "dd.MM.yyyy", ",", ";", false)).Single();
 
         Assert.Equal(("Ayşe", new DateTime(2024, 3, 5), 7, "YEV-7", "Satış"), (line.EnteredBy, line.EnteredDate, line.EntryNumberCounter, line.EntryNumber, line.EntryComment));
         Assert.Equal(("100", "KASA", "100.01", "TL Kasa", 1234.56m, "D"), (line.MainAccountCode, line.MainAccountDescription, line.SubAccountCode, line.SubAccountDescription, line.Amount, line.DebitCreditType));
         Assert.Equal(("invoice", "A-1", new DateTime(2024, 3, 4), "1234567890"), (line.DocumentType, line.DocumentNumber, line.DocumentDate, line.PartyIdentification));
+        // The decimal comma is the reader's own: neither the CSV reader nor the database reads' decimal
+        // handler leaves it on the thread.
+        Assert.Equal((1234.56m, 100.5m), (new DecimalHandler(",").Parse("1234,56"), new DecimalHandler(",").Parse(100.5d)));
+        Assert.Same(culture, CultureInfo.CurrentCulture);
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System.Globalization;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
+using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -55,6 +56,9 @@ public class StampBackupPreviewTests
     /// <summary>The stand-in's stored files of a month by package name, each unpacked.</summary>
     private async Task<Dictionary<string, XDocument>> Files(int period) => (await _queues.WaitForBooks(period, 0))
         .ToDictionary(x => Path.GetFileNameWithoutExtension(x.Name), x => XDocument.Load(new MemoryStream(x.Content)));
+
+    /// <summary>A stored file's text as the program uploaded it.</summary>
+    private async Task<string> Text(int period, string name) => Encoding.UTF8.GetString((await _queues.WaitForBooks(period, 0)).Single(x => Path.GetFileNameWithoutExtension(x.Name) == name).Content);
 
     private static List<string> Values(XDocument document, string name) => document.Descendants().Where(x => x.Name.LocalName == name).Select(x => x.Value).ToList();
 
@@ -112,6 +116,7 @@ public class StampBackupPreviewTests
         Assert.Equal([0, 0, 0, 0, 0, 306, 0, 0, 0, 0], Amounts(stamp));
         Assert.Equal(["391", "391", "191", "191", "600", "600", "601", "601", "602", "602"], Values(stamp, "accountMainID"));
         Assert.Equal("first", stamp.Root.Element(Ds + "SignatureValue").Value);
+        Assert.DoesNotContain("\n", await Text(5, (string)divisions[0]["stampPackageName"]));
         Assert.Equal(["StampCreatedAndWaitingToBeSign", "StampCreatedAndWaitingToBeSign"], (await Divisions("journals", 5)).Select(x => (string)x["eLedgerDivisionStatus"]));
 
         var report = files.Single(x => x.Key.Contains("-DR-")).Value;
@@ -133,6 +138,7 @@ public class StampBackupPreviewTests
         var stamp = (await Files(7))[(string)division["stampPackageName"]];
         Assert.Equal(["VERGI_DETAYSIZ", "buyukdefter"], [.. Values(stamp, "identifierAuthorityCode"), .. Values(stamp, "entryHeader"), .. Values(stamp, "entriesType")]);
         Assert.Equal("ledger-signature", stamp.Root.Element(Ds + "SignatureValue").Value);
+        Assert.DoesNotContain("\n", await Text(7, (string)division["stampPackageName"]));
         Assert.Equal("StampCreatedAndWaitingToBeSign", (string)(await Divisions("ledgers", 7)).Single()["eLedgerDivisionStatus"]);
     }
 
@@ -221,6 +227,13 @@ public class StampBackupPreviewTests
             Assert.StartsWith("<html>", html);
             Assert.Contains(text, html);
         }
+
+        // An upper-case extension is replaced too, and the book stays as it was.
+        var upper = Path.Combine(directory, "LEDGER.XML");
+        File.Copy(Path.Combine(directory, "1234567890-202409-K-000000.xml"), upper);
+        await _cloud.CreateClient().PostAsJsonAsync("/api/preview", new { FilePath = upper, XsltFileName = "kebir.xslt", DirectoryPath = directory });
+        Assert.StartsWith("<html>", await File.ReadAllTextAsync(Path.Combine(directory, "LEDGER.html")));
+        Assert.Equal("xbrl", XDocument.Load(upper).Root.Name.LocalName);
     }
 
     [Fact]

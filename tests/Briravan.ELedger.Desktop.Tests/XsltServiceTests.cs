@@ -23,7 +23,7 @@ public class XsltServiceTests : IClassFixture<ProgramFactory>
     /// <summary>
     /// A journal built as JournalCreateConsumer builds one, for the stand-in's sample account.
     /// </summary>
-    private byte[] Journal()
+    private ELedgerDocument JournalDocument()
     {
         var data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "cloud-data.json")));
         T Read<T>(JsonNode node) => JsonConvert.DeserializeObject<T>(node.ToJsonString(), ELedgerCloudAPIClient.JsonSettings);
@@ -38,16 +38,18 @@ public class XsltServiceTests : IClassFixture<ProgramFactory>
             entry.ForEach(line => header.EntryDetail.Add(line.GetJournalEntryDetail(++lineNumber)));
             document.Xbrli.AccountingEntries.EntryHeader.Add(header);
         }
-        return _program.Services.GetRequiredService<IGibDocumentSerializer>().SerializeToByte(document, "yevmiye.xslt");
+        return document;
     }
 
-    private async Task<ValidationResponse> Validate(byte[] content)
+    private byte[] Journal() => _program.Services.GetRequiredService<IGibDocumentSerializer>().SerializeToByte(JournalDocument(), "yevmiye.xslt");
+
+    private async Task<ValidationResponse> Validate(byte[] content, SchematronValidationType schematron = SchematronValidationType.EDEFTER_YEVMIYE)
     {
         using var scope = _program.Services.CreateScope();
         return (await scope.ServiceProvider.GetRequiredService<IXsltService>().ValidateAsync(new ValidationRequest
         {
             Source = content,
-            SchematronValidationType = SchematronValidationType.EDEFTER_YEVMIYE
+            SchematronValidationType = schematron
         })).Result;
     }
 
@@ -85,5 +87,16 @@ public class XsltServiceTests : IClassFixture<ProgramFactory>
         var unbalanced = await Validate(Replace(journal, ">250.5<", ">205.5<"));
         Assert.True(unbalanced.IsValidSchema);
         Assert.False(unbalanced.IsValidSchematron);
+    }
+
+    [Fact]
+    public async Task AJournalStampWithoutTaxDetail_RefersToItsOwnContext_AndPassesTheSchema()
+    {
+        var stamp = JournalDocument().GetStampFromJournal(false, Guid.NewGuid());
+
+        var result = await Validate(_program.Services.GetRequiredService<IGibDocumentSerializer>().SerializeToByte(stamp, "berat.xslt"), SchematronValidationType.EDEFTER_BERAT);
+
+        Assert.True(result.IsValidSchema, string.Join("\n", result.SchemaValidationErrors));
+        Assert.True(result.IsValidSchematron, string.Join("\n", result.SchematronValidationErrors));
     }
 }

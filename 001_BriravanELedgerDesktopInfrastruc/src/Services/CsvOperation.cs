@@ -123,10 +123,6 @@ public class CsvOperation : ICsvOperation
                 culture.NumberFormat.NumberDecimalSeparator = decimalSeperator;
             }
 
-            // Also applied to the thread, where it remains after the method returns.
-            Thread.CurrentThread.CurrentCulture = culture;
-            Thread.CurrentThread.CurrentUICulture = culture;
-
             // GetRecords is lazy, so ToList must run before the reader is disposed.
             return Task.FromResult(csv.GetRecords<T>().ToList());
         }

@@ -74,35 +74,35 @@ public class SaxonXsltService : IXsltService
             switch (validationRequest.SchematronValidationType)
             {
                 case Application.Constants.SchematronValidationType.YEVMIYE:
-                    processor.NewXsltCompiler().Compile(File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_yevmiye.xsl"))).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_yevmiye.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.YEVMIYE_DS:
-                    processor.NewXsltCompiler().Compile(File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_yevmiye_with_ds.xsl"))).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_yevmiye_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.KEBIR:
-                    processor.NewXsltCompiler().Compile(File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_kebir.xsl"))).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_kebir.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.KEBIR_DS:
-                    processor.NewXsltCompiler().Compile(File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_kebir_with_ds.xsl"))).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_kebir_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.BERAT:
-                    processor.NewXsltCompiler().Compile(File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_berat.xsl"))).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_berat.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.BERAT_DS:
-                    processor.NewXsltCompiler().Compile(File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_berat_with_ds.xsl"))).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_berat_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.RAPOR:
-                    processor.NewXsltCompiler().Compile(File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_rapor.xsl"))).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_rapor.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.RAPOR_DS:
-                    processor.NewXsltCompiler().Compile(File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_rapor_with_ds.xsl"))).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_rapor_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
             }
         }
@@ -113,9 +113,8 @@ public class SaxonXsltService : IXsltService
             _logger.LogWarning(ex, "Failed to schematron check for {SchematronValidationType}", validationRequest.SchematronValidationType);
         }
 
-        // If the transform failed partway, partial output may fail to parse here, and that
-        // exception is not caught inside this method.
-        if (!string.IsNullOrEmpty(resultWriter.ToString()))
+        // Output of a transform that failed partway is not parsed; the failure is already listed.
+        if (!response.Result.SchematronValidationErrors.Any() && !string.IsNullOrEmpty(resultWriter.ToString()))
         {
             // Only elements named "Error" in no namespace are collected; namespaced error elements
             // would be skipped.

@@ -4,6 +4,7 @@ using Briravan.ELedger.Desktop.Application.Common.Models;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Briravan.ELedger.Desktop.Infrastructure.Services.DataAccess;
@@ -11,6 +12,7 @@ namespace Briravan.ELedger.Desktop.Infrastructure.Services.DataAccess;
 public class FirebirdSqlClientDatabaseService : IClientDatabaseService
 {
     private readonly IClientDatabase _clientDatabase;
+    private static readonly SemaphoreSlim ReadLock = new(1, 1);
 
     public FirebirdSqlClientDatabaseService(IClientDatabase clientDatabase)
     {
@@ -42,9 +44,9 @@ public class FirebirdSqlClientDatabaseService : IClientDatabaseService
     /// </summary>
     public async Task<ClientDatabaseResult<List<T>>> ReadDataFromDatabaseAsync<T>(string queryScript, Dictionary<string, object> parameters, string dateFormat = "dd.MM.yyyy", string decimalSeperator = ",")
     {
-        // Dapper type handlers are process-wide, so this date and decimal parsing also applies to
-        // every other Dapper query. Concurrent calls with different formats will interfere with
-        // each other.
+        // Dapper type handlers are process-wide, so reads run one at a time, each with its own date
+        // and decimal parsing.
+        await ReadLock.WaitAsync();
         SqlMapper.RemoveTypeMap(typeof(System.DateTime));
         SqlMapper.AddTypeHandler(new DateTimeHandler(dateFormat));
 
@@ -67,6 +69,10 @@ public class FirebirdSqlClientDatabaseService : IClientDatabaseService
             // The full exception text, including the stack trace, goes into the failure, unlike
             // the message-only failure returned by CheckConnection.
             return ClientDatabaseResult<List<T>>.Failure(ex.ToString());
+        }
+        finally
+        {
+            ReadLock.Release();
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Briravan.ELedger.Desktop.Application.Common.Extensions
         public static string ConvertToDayMonthYear(this DateTime date, string seperator = ".")
         {
             // With the default separator, 5 March 2024 gives "05.03.2024".
-            return date.ToString($"dd{seperator}MM{seperator}yyyy");
+            return date.ToString($"dd'{seperator}'MM'{seperator}'yyyy");
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace Briravan.ELedger.Desktop.Application.Common.Extensions
         {
             // With the default separator, 5 March 2024 gives "2024-03-05"; this is the form
             // written into the ledger document.
-            return date.ToString($"yyyy{seperator}MM{seperator}dd");
+            return date.ToString($"yyyy'{seperator}'MM'{seperator}'dd");
         }
 
         /// <summary>
@@ -32,14 +32,14 @@ namespace Briravan.ELedger.Desktop.Application.Common.Extensions
         /// </summary>
         public static string ConvertToYearMonthDay(this DateTimeOffset date, string seperator = "-")
         {
-            return date.ToString($"yyyy{seperator}MM{seperator}dd");
+            return date.ToString($"yyyy'{seperator}'MM'{seperator}'dd");
         }
 
         public static string ConvertToYearMonthDayLong(this DateTime date, string seperator = "-")
         {
             // Only the date part takes the separator; the "T" and the time part are fixed, giving
             // "2024-03-05T14:07:09".
-            return date.ToString($"yyyy{seperator}MM{seperator}ddTHH:mm:ss");
+            return date.ToString($"yyyy'{seperator}'MM'{seperator}'ddTHH:mm:ss");
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Briravan.ELedger.Desktop.Application.Common.Extensions
         public static string ConvertToDayMonthYearHourMinuteSecond(this DateTime date, string seperator = ".")
         {
             // Uses the 24-hour clock, so 2 PM shows as 14.
-            return date.ToString($"dd{seperator}MM{seperator}yyyy HH:mm:ss");
+            return date.ToString($"dd'{seperator}'MM'{seperator}'yyyy HH:mm:ss");
         }
 
         public static string ConvertToHourMinuteSecond(this DateTime date)

@@ -184,10 +184,9 @@ public class ELedgerQueueConsumer:IConsumer<ELedgerQueueCreatedIntegrationEvent>
                 try
                 {
                     
-                    // A substring check, so any path containing "xls" anywhere is read as Excel,
-                    // and "xlsx" is already covered by "xls".
-                    if (messageELedgerQueueDto.SourceDocumentPath.Contains("xlsx") ||
-                        messageELedgerQueueDto.SourceDocumentPath.Contains("xls"))
+                    // The file's extension, in any case, picks the reader.
+                    if (Path.GetExtension(messageELedgerQueueDto.SourceDocumentPath).Equals(".xlsx", StringComparison.OrdinalIgnoreCase) ||
+                        Path.GetExtension(messageELedgerQueueDto.SourceDocumentPath).Equals(".xls", StringComparison.OrdinalIgnoreCase))
                     {
                         // Without a definition the defaults are ISO dates and a dot decimal
                         // separator, with default column mapping.

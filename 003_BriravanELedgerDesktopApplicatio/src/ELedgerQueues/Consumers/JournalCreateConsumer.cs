@@ -78,7 +78,7 @@ public class JournalCreateConsumer : IConsumer<ELedgerQueueReadedAndAnalyzedInte
                         var chunkIndex = chunks.IndexOf(chunk);
 
                         var itemData = await _csvOperation.ReadFromCsvAsync<ELedgerBaseLine>(chunk.FilePath);
-                        var data = itemData.AsParallel();
+                        var data = itemData.AsParallel().AsOrdered();
 
                         var itemPeriod = message.MessageELedgerQueueDto.GetPeriod(chunks, chunkIndex);
                         var (periodCoveredStart, periodCoveredEnd) = itemPeriod;
@@ -168,8 +168,8 @@ public class JournalCreateConsumer : IConsumer<ELedgerQueueReadedAndAnalyzedInte
                             PeriodCoveredEnd = periodCoveredEnd,
                             BeginLineNumber = beginLineNumber,
                             EndLineNumber = partLineNumber,
-                            BeginEntryNumberCounter = data.First().EntryNumberCounter,
-                            EndEntryNumberCounter = data.Last().EntryNumberCounter,
+                            BeginEntryNumberCounter = data.FirstOrDefault()?.EntryNumberCounter ?? 0,
+                            EndEntryNumberCounter = data.LastOrDefault()?.EntryNumberCounter ?? 0,
                             EntryHeaderCount = entryNumberGrouped.Count,
                             ELedgerQueueId = message.ELedgerQueueId,
                             TaxDetailIncluded = account.TaxDetailIncluded,

@@ -22,6 +22,7 @@ public class JournalUnSignedContentSendToCloudConsumer : IConsumer<JournalDivisi
             httpClient.BaseAddress = new Uri(EnvironmentVariables.GET_BASE_URI);
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", message.AccessToken);
             var client = new ELedgerCloudAPIClient(EnvironmentVariables.GET_BASE_URI, httpClient);
+            var failures = new List<Exception>();
             foreach (var item in message.Divisions)
             {
                 try
@@ -37,13 +38,15 @@ public class JournalUnSignedContentSendToCloudConsumer : IConsumer<JournalDivisi
                                 .CompressFile($"{item.PackageName}.xml"),
                     });
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
-                    // A failed division is skipped so the rest are still uploaded. Nothing records
-                    // the failure.
+                    // A failed division is skipped so the rest are still uploaded; the failures are
+                    // thrown together afterwards, so the message ends as a fault.
+                    failures.Add(exception);
                     continue;
                 }
             }
+            if (failures.Any()) throw new AggregateException(failures);
         }
         finally
         {

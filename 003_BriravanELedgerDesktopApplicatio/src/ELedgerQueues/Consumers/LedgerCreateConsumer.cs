@@ -76,7 +76,7 @@ public class LedgerCreateConsumer : IConsumer<ELedgerQueueReadedAndAnalyzedInteg
                 System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
                 System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
                 var chunkLines = await _csvOperation.ReadFromCsvAsync<ELedgerBaseLine>(item.FilePath, null, true);
-                var data = chunkLines.AsParallel();
+                var data = chunkLines.AsParallel().AsOrdered();
                 var (periodCoveredStart, periodCoveredEnd) = message.MessageELedgerQueueDto.GetPeriod(chunks, chunks.IndexOf(item));
 
                 // Part ids continue from the stored sequence: with LastUniqueId 5, the third chunk
@@ -176,8 +176,8 @@ public class LedgerCreateConsumer : IConsumer<ELedgerQueueReadedAndAnalyzedInteg
                     PeriodCoveredEnd = periodCoveredEnd,
                     BeginLineNumber = beginLineNumber,
                     EndLineNumber = partLineNumber,
-                    BeginEntryNumberCounter = data.First().EntryNumberCounter,
-                    EndEntryNumberCounter = data.Last().EntryNumberCounter,
+                    BeginEntryNumberCounter = data.FirstOrDefault()?.EntryNumberCounter ?? 0,
+                    EndEntryNumberCounter = data.LastOrDefault()?.EntryNumberCounter ?? 0,
                     EntryHeaderCount = entryHeaderCount,
                     ELedgerQueueId = message.ELedgerQueueId,
                     TaxDetailIncluded = account.TaxDetailIncluded,

@@ -22,11 +22,12 @@ public class LedgerUnSignedContentSendToCloudConsumer : IConsumer<LedgerDivision
             httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", message.AccessToken);
 
             var cloudAPIClient = new ELedgerCloudAPIClient(EnvironmentVariables.GET_BASE_URI, httpClient);
+            var failures = new List<Exception>();
 
             foreach (var item in message.Divisions)
             {
-                // Each division is uploaded independently; any exception for one division is
-                // swallowed so the remaining divisions are still attempted.
+                // Each division is uploaded independently; an exception for one division is kept
+                // so the remaining divisions are still attempted, and thrown after them.
                 try
                 {
                     // The book file is read whole and compressed with a single entry named after
@@ -39,10 +40,12 @@ public class LedgerUnSignedContentSendToCloudConsumer : IConsumer<LedgerDivision
                         Content = (await File.ReadAllBytesAsync(item.BookLocalLocation)).CompressFile($"{item.PackageName}.xml")
                     });
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
+                    failures.Add(exception);
                 }
             }
+            if (failures.Any()) throw new AggregateException(failures);
         }
         finally
         {

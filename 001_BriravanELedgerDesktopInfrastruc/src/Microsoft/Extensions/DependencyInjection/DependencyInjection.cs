@@ -181,13 +181,8 @@ public static class DependencyInjection
         eDefterWithDsSchemaSchemaValidator.Schemas.Add(xmlTransformer);
         eDefterWithDsSchemaSchemaValidator.Schemas.Compile();
 
-        // This provider exists only to get a logger at registration time. That one logger instance
-        // is shared by every scoped SaxonXsltService.
-        var sp = services.BuildServiceProvider();
-        var logger = sp.GetRequiredService<ILogger<SaxonXsltService>>();
-
         // The service is scoped, but both validator settings objects are created once here and
         // shared by all scopes.
-        services.AddScoped<IXsltService, SaxonXsltService>(_ => new SaxonXsltService(eDefterSchemaSchemaValidator, eDefterWithDsSchemaSchemaValidator, logger));
+        services.AddScoped<IXsltService, SaxonXsltService>(sp => new SaxonXsltService(eDefterSchemaSchemaValidator, eDefterWithDsSchemaSchemaValidator, sp.GetRequiredService<ILogger<SaxonXsltService>>()));
     }
 }

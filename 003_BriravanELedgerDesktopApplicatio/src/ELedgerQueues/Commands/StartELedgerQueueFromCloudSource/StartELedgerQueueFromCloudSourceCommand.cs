@@ -50,8 +50,8 @@ public class StartELedgerQueueFromCloudSourceCommandHandler : IRequestHandler<St
             var bytes = fileSourceContent.Stream.ReadSingleFileFromZip();
 
             // The temp file is created and kept on disk because the created queue refers to it by
-            // path after this handler returns.
-            var tempFileName = Path.GetTempFileName();
+            // path after this handler returns. It keeps the source's extension, which picks the reader.
+            var tempFileName = Path.GetTempFileName() + Path.GetExtension(request.SourceDocumentPath);
 
             await File.WriteAllBytesAsync(tempFileName, bytes, cancellationToken);
 

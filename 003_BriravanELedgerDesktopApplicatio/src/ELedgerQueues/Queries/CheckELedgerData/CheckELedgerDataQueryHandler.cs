@@ -36,7 +36,7 @@ namespace Briravan.ELedger.Desktop.Application.ELedgerQueues.Queries.CheckELedge
             List<ELedgerBaseLine> data = request.Data;
             List<ELedgerQueueError> errorList = [];
 
-            var parallelData = data.AsParallel();
+            var parallelData = data.AsParallel().AsOrdered();
 
             List<ELedgerBaseLine> source = data;
 
@@ -295,15 +295,15 @@ namespace Briravan.ELedger.Desktop.Application.ELedgerQueues.Queries.CheckELedge
             });
 
             // A sub-account code must begin with its main account code, for example main "100"
-            // with sub "100.01". The comparison is ordinal. A null main code here throws, because
-            // StartsWith does not accept null.
-            var subAccountCodeErrorRecords = parallelData.Where(x => !string.IsNullOrWhiteSpace(x.SubAccountCode) && !x.SubAccountCode.StartsWith(x.MainAccountCode))
+            // with sub "100.01". The comparison is ordinal. A missing main code is reported by the
+            // main account code check above.
+            var subAccountCodeErrorRecords = parallelData.Where(x => !string.IsNullOrWhiteSpace(x.SubAccountCode) && !x.SubAccountCode.StartsWith(x.MainAccountCode ?? ""))
              .Take(10).Select(x => new { Index = source.IndexOf(x) + 1, x.MainAccountCode, x.SubAccountCode }).ToList();
 
             errorList.Add(new()
             {
                 ColumnName = nameof(ELedgerBaseLine.SubAccountCode),
-                Errors = subAccountCodeErrorRecords.Select(x => _localizer.Localize(localizerPrefix + ".sub_account_code.not_equal_main_account_code", [x])).ToList()
+                Errors = subAccountCodeErrorRecords.Select(x => _localizer.Localize(localizerPrefix + ".sub_account_code.not_equal_main_account_code", [x.Index, x.MainAccountCode, x.SubAccountCode])).ToList()
             });
             #endregion
 

@@ -147,14 +147,13 @@ public class CreateJournalStampCommandHandler : IRequestHandler<CreateJournalSta
             signatureValue.InnerText = activeDivision.SignatureValue;
             xml.DocumentElement.AppendChild(signatureValue);
 
-            // These settings are not passed to Save, so they have no effect on the saved output.
             var writerSettings = new XmlWriterSettings();
             writerSettings.Indent = false;
             writerSettings.NewLineHandling = NewLineHandling.None;
 
             using (MemoryStream stampMemoryStreamContent = new MemoryStream())
             {
-                xml.Save(stampMemoryStreamContent);
+                using (var writer = XmlWriter.Create(stampMemoryStreamContent, writerSettings)) xml.Save(writer);
 
                 await eLedgerCloudApiClient.UpdateJournalStatusAsync(new UploadJournalDivisionStatusCommand()
                 {

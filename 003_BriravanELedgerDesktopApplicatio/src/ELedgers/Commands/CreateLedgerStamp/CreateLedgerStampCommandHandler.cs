@@ -164,7 +164,7 @@ public class CreateLedgerStampCommandHandler : IRequestHandler<CreateLedgerStamp
 
             using (MemoryStream stampMemoryStreamContent = new MemoryStream())
             {
-                doc.Save(stampMemoryStreamContent);
+                using (var writer = XmlWriter.Create(stampMemoryStreamContent, settings)) doc.Save(writer);
 
                 // Sends the stamp and moves the part to the created-and-awaiting-signature state
                 // in a single call; the file inside the archive is named after the part's stamp

@@ -79,7 +79,7 @@ public class GetAllFilesSelectedPeriodQueryHandler : IRequestHandler<GetAllFiles
 
         // Entries are grouped as PartyIdentification/start-end/period/, with the period padded to
         // two digits, e.g. period 3 becomes "03".
-        var folderPrefix = $"{accountInformation.PartyIdentification}{Path.DirectorySeparatorChar}{fiscalYearStartFormat}-{fiscalYearEndFormat}{Path.DirectorySeparatorChar}{request.Period.ToString().PadLeft(2, '0')}{Path.DirectorySeparatorChar}";
+        var folderPrefix = $"{accountInformation.PartyIdentification}/{fiscalYearStartFormat}-{fiscalYearEndFormat}/{request.Period.ToString().PadLeft(2, '0')}/";
 
         using var memoryStream = new MemoryStream();
         // leaveOpen is true so the MemoryStream can still be read after the archive is disposed;

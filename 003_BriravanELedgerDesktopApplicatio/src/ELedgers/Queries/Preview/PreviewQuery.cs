@@ -52,9 +52,7 @@ public class PreviewQueryHandler : IRequestHandler<PreviewQuery>
             Document = File.ReadAllBytes(request.FilePath),
             Transformer = File.ReadAllBytes(Path.Combine(request.DirectoryPath, request.XsltFileName))
         });
-        // Replace acts on every ".xml" in the path, including folder names, and is case-sensitive,
-        // so "LEDGER.XML" yields the same name and the source file is overwritten.
-        File.WriteAllBytes(request.FilePath.Replace(".xml", ".html"), result.Result.HtmlContent);
+        File.WriteAllBytes(Path.ChangeExtension(request.FilePath, ".html"), result.Result.HtmlContent);
         return Task.CompletedTask;
     }
 }
