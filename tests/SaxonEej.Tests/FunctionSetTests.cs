@@ -1,9 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Saxon.Eej.ee.extfn.js;
 using Saxon.Eej.functions.extfn;
 using Saxon.Eej.functions.registry;
+using Saxon.Hej.expr;
 using Saxon.Hej.ma.arrays;
 using Saxon.Hej.om;
+using Saxon.Hej.pattern;
+using Saxon.Hej.str;
+using Saxon.Hej.tree.iter;
+using Saxon.Hej.tree.util;
+using Saxon.Hej.type;
+using Type = Saxon.Hej.type.Type;
 using Saxon.Hej.trans;
 using Saxon.Hej.value;
 using Saxon.Impl.DataModel;
@@ -158,6 +168,17 @@ namespace SaxonEej.Tests
             Assert.Equal(new[] { "104", "195", "169" }, Strings(Call(Saxon, "string-to-utf8", new StringValue("hé"))));
             Assert.Equal("SGk=", Call(Saxon, "octets-to-base64Binary", Ints(72, 105)).getStringValue());
             Assert.Equal("SXJX0001", Assert.Throws<XPathException>(() => Call(Saxon, "octets-to-base64Binary", Ints(256))).getErrorCodeLocalPart());
+        }
+    }
+
+    public class IXSLFunctionTests
+    {
+        [Fact]
+        public void ScheduleActionWithNoResourcesRunsTheActions()
+        {
+            var actions = new ObjectValue<Expression>(Literal.makeLiteral(new StringValue("done")));
+            var result = Call(IXSLFunctionSet.getInstance(), "schedule-action", new Int64Value(0), EmptySequence.getInstance(), actions);
+            Assert.Equal(new[] { "done" }, Strings(result));
         }
     }
 }

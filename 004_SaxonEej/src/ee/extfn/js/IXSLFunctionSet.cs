@@ -149,7 +149,7 @@ namespace Saxon.Eej.ee.extfn.js
 				);
 
 			/* The schedule-action extension, 3 arguments */
-			register("schedule-action", 3, (e) => e.populate(() => new Stub(),
+			register("schedule-action", 3, (e) => e.populate(() => new ScheduleActionFn(),
 					AnyItemType.getInstance(),
 					STAR,
 					8704)
@@ -159,7 +159,7 @@ namespace Saxon.Eej.ee.extfn.js
 				);
 
 			/* The schedule-action extension, 4 arguments */
-			register("schedule-action", 4, (e) => e.populate(() => new Stub(),
+			register("schedule-action", 4, (e) => e.populate(() => new ScheduleActionFn(),
 					AnyItemType.getInstance(),
 					STAR,
 					8704)
@@ -276,8 +276,7 @@ namespace Saxon.Eej.ee.extfn.js
 				StringValue resources = (StringValue) arguments[1].head();
 				Expression actions = ((ObjectValue<Expression>)arguments[2].head()).getObject();
 
-				// With no resources argument, the actions are not evaluated and the result is
-				// empty.
+				// With no resources argument, no documents are loaded and the actions run at once.
 				if (resources != null) {
 					// In Saxon-HE we'll load the documents directly, but ignore the delay. This is fine when SaxonJS
 					// doesn't do anything with the content, since the main value is to prefetch the data.
@@ -298,10 +297,9 @@ namespace Saxon.Eej.ee.extfn.js
 					} catch (UncheckedXPathException err) {
 						throw err.getXPathException();
 					}
-					// The actions are evaluated lazily against the caller's context.
-					return new LazySequence(actions.iterate(context));
 				}
-				return EmptySequence.getInstance();
+				// The actions are evaluated lazily against the caller's context.
+				return new LazySequence(actions.iterate(context));
 			}
 		}
 
