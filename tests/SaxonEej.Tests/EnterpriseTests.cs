@@ -83,6 +83,14 @@ namespace SaxonEej.Tests
             var e = Assert.Throws<Saxon.Hej.type.SchemaException>(() => compiler.readSchema(Engine.Config.makePipelineConfiguration(), null, "missing.xsd", null));
             Assert.Contains("missing.xsd", e.Message);
         }
+
+        [Fact]
+        public void PreprocessFacetWithoutAReverseActionGivesNoReverseAction()
+        {
+            var facet = new PreprocessFacet().getFacetAsFunctionItem();
+            var reverse = facet.call(new XPathContext(Engine.Config), new Sequence[] { new StringValue("reverse action") });
+            Assert.Equal(0, reverse.materialize().getLength());
+        }
     }
 
     public class PackageLoaderTests

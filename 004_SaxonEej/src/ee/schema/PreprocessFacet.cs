@@ -130,7 +130,7 @@ namespace Saxon.Eej.ee.schema {
                 1,
                 new CallableDelegate((context, arguments) => {
                     // The argument names a facet property, and an unknown name yields the empty
-                    // sequence. "reverse action" assumes reverseAction is non-null.
+                    // sequence, as does "reverse action" on a facet that has none.
                     switch (arguments[0].head().getStringValue()) {
                         case "class":
                             return new StringValue(getName());
@@ -139,7 +139,7 @@ namespace Saxon.Eej.ee.schema {
                         case "action":
                             return action.getComponentAsFunction();
                         case "reverse action":
-                            return reverseAction.getComponentAsFunction();
+                            return reverseAction == null ? EmptySequence.getInstance() : reverseAction.getComponentAsFunction();
                         case "fixed":
                             return BooleanValue.get(isFixed());
                         default:
