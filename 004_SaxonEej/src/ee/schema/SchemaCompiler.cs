@@ -298,7 +298,9 @@ namespace Saxon.Eej.ee.schema {
             // run and cleared afterwards.
             preparedSchema = accumulator;
 
-            accumulator.validate(this);
+            if (!accumulator.validate(this)) {
+                throw new SchemaException("The schema is invalid");
+            }
             // Final chores before registering the new schema: complete any deferred work
             makeAllAutomata();
             checkAllAutomata();
@@ -476,14 +478,21 @@ namespace Saxon.Eej.ee.schema {
 
         /// <exception cref="SchemaException">if no unique particle attribution is possible for the content model</exception>
         public void makeAllAutomata() {
-            foreach (UserComplexType type in scheduledForAutomaton) {
+            // The schedule is taken and emptied, so a later read does not redo these types.
+            ISet<UserComplexType> types = scheduledForAutomaton;
+            scheduledForAutomaton = new HashSet<UserComplexType>();
+            foreach (UserComplexType type in types) {
                 type.makeAutomaton(this);
             }
         }
 
         /// <exception cref="SchemaException">if the derived type's content model is not a valid restriction</exception>
         public void checkAllAutomata() {
-            foreach (UserComplexType[] pair in scheduledForAutomatonCheck) {
+            // The schedule is taken and emptied, so a failing pair is not checked again by a
+            // later read.
+            ISet<UserComplexType[]> pairs = scheduledForAutomatonCheck;
+            scheduledForAutomatonCheck = new HashSet<UserComplexType[]>();
+            foreach (UserComplexType[] pair in pairs) {
                 UserComplexType sub = pair[1];
                 UserComplexType @base = pair[0];
                 // A null msg means base subsumes sub. A leading "?" means undecidable, and the "?"
