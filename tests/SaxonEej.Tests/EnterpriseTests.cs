@@ -127,5 +127,16 @@ namespace SaxonEej.Tests
             Assert.False(group.currentGroupContains(new Orphan(Engine.Config)));
             Assert.Equal("k", group.getCurrentGroupingKey().getStringValue());
         }
+
+        [Fact]
+        public void AppendingToTheGroupKeepsItsEarlierItems()
+        {
+            var node = new Orphan(Engine.Config);
+            var group = new ManualGroupIterator(node, 1);
+            group.startNewCurrentGroup(node);
+            group.appendToCurrentGroup(new StringValue("x"));
+            Assert.Equal(2, group.currentGroup().getLength());
+            Assert.True(group.currentGroupContains(node));
+        }
     }
 }

@@ -1,7 +1,9 @@
+using System.Linq;
 using Saxon.Hej.expr;
 using Saxon.Hej.expr.sort;
 using Saxon.Hej.om;
 using Saxon.Hej.tree.iter;
+using Saxon.Hej.value;
 
 namespace Saxon.Eej.ee.stream
 {
@@ -57,7 +59,7 @@ namespace Saxon.Eej.ee.stream
 
         public void appendToCurrentGroup(Item item)
         {
-            currentGroupItems = item;
+            currentGroupItems = new SequenceExtent.Of<Item>(currentGroupItems.asIterable().Append(item).ToList());
         }
 
         /// <summary>
