@@ -156,6 +156,13 @@ namespace SaxonEej.Tests
             var e = Assert.Throws<XPathException>(() => Call(Bin, "and", a, new Base64BinaryValue(new byte[] { 1 })));
             Assert.Equal("differing-length-arguments", e.getErrorCodeLocalPart());
         }
+
+        [Fact]
+        public void FindFromAnOffsetAtTheEndFindsNothing()
+        {
+            var data = new Base64BinaryValue(new byte[] { 1, 2 });
+            Assert.Equal(0, Call(Bin, "find", data, new Int64Value(2), new Base64BinaryValue(new byte[] { 1 })).getLength());
+        }
     }
 
     public class VendorFunctionTests

@@ -835,9 +835,9 @@ namespace Saxon.Eej.functions.extfn
                 // An empty search item matches immediately at the given offset, which is returned
                 // without any range check on that offset.
                 if (second.getLengthInOctets() == 0) { return offsetValue; } // empty final argument short cicuit
-                // A length of 0 is passed so that only the offset is validated; the search itself
-                // stops at the end of the data.
-                checkIndex(value, offset, 0);
+                // A length of 0 is passed so that only the offset is validated; it may equal the
+                // length, and the search itself stops at the end of the data.
+                checkIndexInclusive(value, offset, 0);
 
                 byte[] secondBinary = second.getBinaryValue();
 
