@@ -131,6 +131,15 @@ namespace SaxonEej.Tests
             var inMissingDir = new StringValue(Path.Combine(dir, "no", "x.txt"));
             Assert.Equal("no-dir", Assert.Throws<XPathException>(() => Call(File, "write-text", inMissingDir, new StringValue("x"))).getErrorCodeLocalPart());
         }
+
+        [Fact]
+        public void WriteBinaryAtOffsetZeroKeepsTheRestOfTheFile()
+        {
+            var path = Path.Combine(dir, "data.bin");
+            System.IO.File.WriteAllBytes(path, new byte[] { 1, 2, 3, 4 });
+            Call(File, "write-binary", new StringValue(path), new Base64BinaryValue(new byte[] { 9 }), new Int64Value(0));
+            Assert.Equal(new byte[] { 9, 2, 3, 4 }, System.IO.File.ReadAllBytes(path));
+        }
     }
 
     public class EXPathBinaryTests

@@ -471,31 +471,34 @@ namespace Saxon.Eej.functions.extfn
                 } else {
                     stream = new FileStream(file.getPath(), FileMode.Create);
                 }
-            } catch (FileNotFoundException err) {
-                throw error("Failed to write to file " + path, err, ERROR_UNKNOWN_ENCODING);
+            } catch (IOException err) {
+                throw error("Failed to write to file " + path, err, ERROR_IO);
             }
 
             // The receiver must be opened and given a document start before any item is appended,
             // and it must be ended and closed before the stream is closed so that buffered output
             // reaches the file.
             Result result = new StreamResult(stream);
-            Receiver receiver = sf.getReceiver(result, properties, pipe);
-            receiver.open();
-            receiver.startDocument(0);
-            SequenceIterator iter = contents.iterate();
-            Item it;
-            // The items go in their original order, so the file content follows the sequence
-            // order.
-            while (((it = iter.next()) != null)) {
-                receiver.append(it);
-            }
-            receiver.endDocument();
-            receiver.close();
-            // A failure to close the stream after serialization is ignored and does not fail the
-            // call.
             try {
-                stream.Close();
-            } catch (IOException) {
+                Receiver receiver = sf.getReceiver(result, properties, pipe);
+                receiver.open();
+                receiver.startDocument(0);
+                SequenceIterator iter = contents.iterate();
+                Item it;
+                // The items go in their original order, so the file content follows the sequence
+                // order.
+                while (((it = iter.next()) != null)) {
+                    receiver.append(it);
+                }
+                receiver.endDocument();
+                receiver.close();
+            } finally {
+                // The stream is closed even when serialization fails. A failure to close it is
+                // ignored and does not fail the call.
+                try {
+                    stream.Close();
+                } catch (IOException) {
+                }
             }
         }
 
@@ -1651,7 +1654,7 @@ namespace Saxon.Eej.functions.extfn
                         // offset + source length), and the source is copied in at the offset. For
                         // example, a 10-byte file with offset 8 and 5 source bytes gives 13 bytes,
                         // with bytes 8 to 12 replaced.
-                        if (file.exists() && offset > 0) {
+                        if (file.exists()) {
                             long end = file.length();
                             // An offset equal to the file length appends; any larger offset fails
                             // with out-of-range.
@@ -1668,8 +1671,6 @@ namespace Saxon.Eej.functions.extfn
                             stream.Close();
                         } else {
                             // When the file is missing, the bytes before the offset are zeros.
-                            // When the offset is 0, the file is rewritten to hold only the source
-                            // bytes.
                             target = new byte[(int)offset + length];
                         }
                         Saxon.Ejava.lang.System.arraycopy(source, 0, target, (int)offset, length);
