@@ -13,10 +13,10 @@ using Saxon.Hej.str;
 using Saxon.Hej.tree.iter;
 using Saxon.Hej.tree.util;
 using Saxon.Hej.type;
-using Type = Saxon.Hej.type.Type;
 using Saxon.Hej.trans;
 using Saxon.Hej.value;
 using Saxon.Impl.DataModel;
+using Type = Saxon.Hej.type.Type;
 using Xunit;
 using static SaxonEej.Tests.Engine;
 
@@ -86,6 +86,16 @@ namespace SaxonEej.Tests
 
             Assert.Equal("a b c/", Call(Fn, "decode-from-uri", new StringValue("a%20b+c%2f")).getStringValue());
             Assert.Equal("x\uFFFD", Call(Fn, "decode-from-uri", new StringValue("x%2")).getStringValue());
+        }
+
+        [Fact]
+        public void BuildUriTakesAnEmptySequenceOfPathSegments()
+        {
+            var parts = new ImmMap();
+            parts.initialPut(new StringValue("scheme"), new StringValue("https"));
+            parts.initialPut(new StringValue("host"), new StringValue("example.com"));
+            parts.initialPut(new StringValue("path-segments"), EmptySequence.getInstance());
+            Assert.Equal("https://example.com", Call(Fn, "build-uri", parts).getStringValue());
         }
 
         [Fact]

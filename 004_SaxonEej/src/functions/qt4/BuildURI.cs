@@ -105,7 +105,11 @@ namespace Saxon.Eej.functions.qt4
 			if (request.get(URIFunctions.PATH_SEGMENTS) != null)
 			{
 				GroundedValue pathSegments = request.get(URIFunctions.PATH_SEGMENTS);
-				builder.append(hierarchical ? encodePathSegment(pathSegments.itemAt(0)) : pathSegments.itemAt(0).getStringValue());
+				// An empty sequence of segments gives an empty path.
+				if (pathSegments.getLength() > 0)
+				{
+					builder.append(hierarchical ? encodePathSegment(pathSegments.itemAt(0)) : pathSegments.itemAt(0).getStringValue());
+				}
 				for (int i = 1; i < pathSegments.getLength(); i++)
 				{
 					builder.append(pathSeparator);
