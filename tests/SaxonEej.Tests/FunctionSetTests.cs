@@ -98,6 +98,35 @@ namespace SaxonEej.Tests
             Assert.Equal("https://example.com", Call(Fn, "build-uri", parts).getStringValue());
         }
 
+        /// <summary>An untyped element with children, which the stand-in's Orphan cannot hold; every
+        /// axis it is asked for is read as descendant-or-self, the one the uniform scan takes.</summary>
+        private class Element : Orphan, NodeInfo
+        {
+            private readonly NodeInfo[] kids;
+            public Element(string name, params NodeInfo[] kids) : base(Config) { setNodeKind(Type.ELEMENT); setNodeName(new NoNamespaceName(name)); this.kids = kids; }
+            private IEnumerable<NodeInfo> Tree() => kids.SelectMany(k => k is Element e ? e.Tree() : new[] { k }).Prepend(this);
+            SchemaType NodeInfo.getSchemaType() => Untyped.getInstance();
+            bool NodeInfo.hasChildNodes() => kids.Length > 0;
+            IEnumerable<NodeInfo> NodeInfo.children() => kids;
+            IEnumerable<NodeInfo> NodeInfo.children(NodeTest test) => kids.Where(test.matches);
+            AxisIterator NodeInfo.iterateAxis(int axis, NodeTest test) => new NodeListIterator(Tree().Where(test.matches).ToList());
+        }
+
+        [Fact]
+        public void XdmToJsonUniformScansEveryElementOfAName()
+        {
+            var text = new Orphan(Config);
+            text.setNodeKind(Type.TEXT);
+            text.setStringValue(new UnicodeString("x"));
+            var uniform = new ImmMap();
+            uniform.initialPut(new StringValue("uniform"), BooleanValue.TRUE);
+            var list = new Element("a", new Element("b"), new Element("b"));
+            Assert.Equal("[{\"a\":[{\"b\":\"\"},{\"b\":\"\"}]},{\"a\":[\"x\"]}]",
+                Call(Fn, "xdm-to-json", Seq(list, new Element("a", text)), uniform).getStringValue());
+            Assert.Equal("[{\"a\":[{\"b\":\"\"},{\"b\":\"\"}]},{\"a\":[{\"c\":\"\"},{\"c\":\"\"}]}]",
+                Call(Fn, "xdm-to-json", Seq(list, new Element("a", new Element("c"), new Element("c"))), uniform).getStringValue());
+        }
+
         [Fact]
         public void XdmToJsonWritesMapsArraysAndNumbers()
         {

@@ -224,10 +224,10 @@ namespace Saxon.Eej.functions.qt4
                 properties |= HAS_ATTRIBUTES;
             }
 
-            // The child scan is skipped once the bits already show child elements, non-white text
-            // or diverse children, because the layout decision would not change. In that case
+            // The child scan is skipped once the bits already show both child elements and
+            // non-white text, because the layout is then mixed whatever follows. In that case
             // whitespace and repetition bits from this element are not added.
-            if ((properties & (HAS_CHILD_ELEMENTS | HAS_NON_WHITESPACE_TEXT_NODES | HAS_DIVERSE_CHILD_ELEMENTS))==0 && element.hasChildNodes())
+            if ((properties & (HAS_CHILD_ELEMENTS | HAS_NON_WHITESPACE_TEXT_NODES)) != (HAS_CHILD_ELEMENTS | HAS_NON_WHITESPACE_TEXT_NODES) && element.hasChildNodes())
             {
                 int name = -1;
                 int count = 0;
@@ -287,7 +287,7 @@ namespace Saxon.Eej.functions.qt4
                     {
                         properties |= name & ((1<<20)-1);
                     }
-                    else
+                    else if ((properties & ((1<<20)-1)) != (name & ((1<<20)-1)))
                     {
                         properties |= HAS_DIVERSE_CHILD_ELEMENTS;
                     }
@@ -375,12 +375,8 @@ namespace Saxon.Eej.functions.qt4
                         {
                             emitter.startMap(true);
                             emitter.writeKey("#document");
-                            // A childless document yields a map whose #document key has no value
-                            // written after it.
-                            if (((NodeInfo)item).hasChildNodes())
-                            {
-                                emitMixedElementContent((NodeInfo)item, jcc, true);
-                            }
+                            // A childless document gives an empty array as the #document value.
+                            emitMixedElementContent((NodeInfo)item, jcc, true);
 
                             emitter.endMap();
                             break;
@@ -535,7 +531,7 @@ namespace Saxon.Eej.functions.qt4
         {
 
             // A caller-supplied layout overrides the schema and content analysis. An unrecognized
-            // layout string matches no case and writes nothing after the key.
+            // layout string is taken as mixed, which loses nothing.
             String layout = jcc.layoutMap.get(element.getFingerprint());
             if (layout != null)
             {
@@ -610,6 +606,7 @@ namespace Saxon.Eej.functions.qt4
                             break;
                         }
                     case "mixed":
+                    default:
                         {
 
                             emitMixedElementContent(element, jcc, false);
