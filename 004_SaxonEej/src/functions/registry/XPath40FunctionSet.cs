@@ -137,11 +137,11 @@ namespace Saxon.Eej.functions.registry
             register("contains-sequence", 2, e => e.populate(() => new SequenceMatching.ContainsSequence(),
                     BuiltInAtomicType.BOOLEAN, ONE)
                 .arg(0, AnyItemType.getInstance(), STAR, null)
-                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.FALSE));
+                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.TRUE));
             register("contains-sequence", 3, e => e.populate(() => new SequenceMatching.ContainsSequence(),
                     BuiltInAtomicType.BOOLEAN, ONE)
                 .arg(0, AnyItemType.getInstance(), STAR, null)
-                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.FALSE)
+                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.TRUE)
                 .arg(2, compareFnType, ONE, null));
             register("contains-token", 3, e => e.populate(() => new CollatingFunctionFree(),
                     BuiltInAtomicType.BOOLEAN, ONE, 8)
@@ -172,11 +172,11 @@ namespace Saxon.Eej.functions.registry
             register("ends-with-sequence", 2, e => e.populate(() => new SequenceMatching.EndsWithSequence(),
                     BuiltInAtomicType.BOOLEAN, ONE)
                 .arg(0, AnyItemType.getInstance(), STAR, null)
-                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.FALSE));
+                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.TRUE));
             register("ends-with-sequence", 3, e => e.populate(() => new SequenceMatching.EndsWithSequence(),
                     BuiltInAtomicType.BOOLEAN, ONE)
                 .arg(0, AnyItemType.getInstance(), STAR, null)
-                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.FALSE)
+                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.TRUE)
                 .arg(2, compareFnType, ONE, null));
             register("error", 2, e => e.populate(() => new Hej.functions.Error(),
                     Type.ITEM_TYPE, OPT, LATE)
@@ -401,11 +401,11 @@ namespace Saxon.Eej.functions.registry
             register("starts-with-sequence", 2, e => e.populate(() => new SequenceMatching.StartsWithSequence(),
                     BuiltInAtomicType.BOOLEAN, ONE)
                 .arg(0, AnyItemType.getInstance(), STAR, null)
-                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.FALSE));
+                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.TRUE));
             register("starts-with-sequence", 3, e => e.populate(() => new SequenceMatching.StartsWithSequence(),
                     BuiltInAtomicType.BOOLEAN, ONE)
                 .arg(0, AnyItemType.getInstance(), STAR, null)
-                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.FALSE)
+                .arg(1, AnyItemType.getInstance(), STAR, BooleanValue.TRUE)
                 .arg(2, compareFnType, ONE, null));
             register("subsequence", 3, e => e.populate(() => new Subsequence_3(),
                     Type.ITEM_TYPE, STAR, 257)
