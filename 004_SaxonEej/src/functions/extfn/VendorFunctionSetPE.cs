@@ -1239,9 +1239,9 @@ using Saxon.Impl.Helpers;
             public override Sequence call(XPathContext context, Sequence[] arguments)
             {
                 long ch = ((IntegerValue)arguments[0].head()).longValue();
-                // Code point 0 and everything from 0x10FFFF upward are rejected before the
-                // configuration's checker is consulted, so 1114111 itself returns false.
-                return BooleanValue.get(ch > 0 && ch < 1114111 &&
+                // Code point 0 and everything above 0x10FFFF are rejected before the
+                // configuration's checker is consulted; 1114111 itself is checked.
+                return BooleanValue.get(ch > 0 && ch <= 1114111 &&
                         context.getConfiguration().getValidCharacterChecker().test((int)ch));
             }
         }
