@@ -238,9 +238,9 @@ namespace Saxon.Eej.config
                 case FeatureCode.SCHEMA_URI_RESOLVER:
                     return getSchemaURIResolver();
                 case FeatureCode.SCHEMA_URI_RESOLVER_CLASS:
-                    // This returns the short type name. It may not resolve if passed back to
+                    // The assembly-qualified type name, so that it can be passed back to
                     // SCHEMA_URI_RESOLVER_CLASS, which expects a class name it can instantiate.
-                    return getSchemaURIResolver().GetType().Name;
+                    return getSchemaURIResolver().GetType().AssemblyQualifiedName;
                 case FeatureCode.STREAMABILITY:
                     return isStreamabilityEnabled() ? "standard" : "off";
                 default:
@@ -507,11 +507,10 @@ namespace Saxon.Eej.config
         /// 
         public override NamespaceUri readSchema(PipelineConfiguration pipe, string baseURI, string schemaLocation, NamespaceUri expected)
         {
-            // Locking on superSchema keeps the status check and the compilation together, so one
-            // namespace is not compiled twice at once. This lock is not the same as the lock on
-            // this used by the namespace-status methods. clearSchemaCache replaces superSchema, so
-            // later callers lock a different object.
-            lock (superSchema)
+            // Locking on this keeps the status check and the compilation together, so one
+            // namespace is not compiled twice at once. It is the lock the namespace-status methods
+            // and clearSchemaCache take.
+            lock (this)
             {
                 int loc = getNamespaceStatus(expected);
                 // A schema is read only when its namespace is Unavailable, or when it is already
@@ -997,9 +996,12 @@ namespace Saxon.Eej.config
         {
             // Both the component pool and the status map are replaced, never cleared in place.
             // Anything still holding the old PreparedSchema from getSuperSchema keeps seeing the
-            // old components. This method takes no lock.
-            superSchema = new PreparedSchema(this);
-            namespaceStatus = new Dictionary<NamespaceUri, int>();
+            // old components. The lock on this waits for any readSchema in progress.
+            lock (this)
+            {
+                superSchema = new PreparedSchema(this);
+                namespaceStatus = new Dictionary<NamespaceUri, int>();
+            }
         }
 
         ///
