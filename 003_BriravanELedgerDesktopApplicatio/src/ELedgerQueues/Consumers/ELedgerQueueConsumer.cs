@@ -185,8 +185,7 @@ public class ELedgerQueueConsumer:IConsumer<ELedgerQueueCreatedIntegrationEvent>
                 {
                     
                     // The file's extension, in any case, picks the reader.
-                    if (Path.GetExtension(messageELedgerQueueDto.SourceDocumentPath).Equals(".xlsx", StringComparison.OrdinalIgnoreCase) ||
-                        Path.GetExtension(messageELedgerQueueDto.SourceDocumentPath).Equals(".xls", StringComparison.OrdinalIgnoreCase))
+                    if (Path.GetExtension(messageELedgerQueueDto.SourceDocumentPath).ToLowerInvariant() is ".xlsx" or ".xls")
                     {
                         // Without a definition the defaults are ISO dates and a dot decimal
                         // separator, with default column mapping.

@@ -51,7 +51,7 @@ public class StartELedgerQueueFromCloudSourceCommandHandler : IRequestHandler<St
 
             // The temp file is created and kept on disk because the created queue refers to it by
             // path after this handler returns. It keeps the source's extension, which picks the reader.
-            var tempFileName = Path.GetTempFileName() + Path.GetExtension(request.SourceDocumentPath);
+            var tempFileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + Path.GetExtension(request.SourceDocumentPath));
 
             await File.WriteAllBytesAsync(tempFileName, bytes, cancellationToken);
 
