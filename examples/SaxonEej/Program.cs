@@ -1,4 +1,4 @@
-// J17: the engine's part, played by the stand-in in stubs/SaxonEngine: 004's functions are taken
+// J17: the engine's part, played by the stand-in in stubs/SaxonEngine: SaxonEej's functions are taken
 // from its function sets by name and arity and called; an extension instruction and the
 // serializer parts run on stand-in inputs; EnterpriseConfiguration is asked for a licensed feature.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the VCLib logging library, which can't be had here: only the LogLevel enum that
-// 005_NativeInterop names.
+// NativeInterop names.
 namespace VCLib.Common.Logging;
 
 public enum LogLevel

@@ -1,5 +1,5 @@
 // Stand-in for Singulink.Numerics.BigDecimal (not served by the package registry here): a
-// decimal number over System.Decimal, with the one parse call that 004 makes.
+// decimal number over System.Decimal, with the one parse call that SaxonEej makes.
 using System;
 using System.Globalization;
 

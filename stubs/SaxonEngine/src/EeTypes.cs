@@ -1,5 +1,5 @@
 // Stand-in for the engine classes that the EE configuration, schema compiler and streaming parts
-// of 004 name: schema components and documents, validators, streaming watches and feeds,
+// of SaxonEej name: schema components and documents, validators, streaming watches and feeds,
 // optimizer, packages and styles. They hold what they are given; the stand-in validates,
 // optimizes and streams nothing.
 using System;

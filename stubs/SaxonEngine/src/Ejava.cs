@@ -1,5 +1,5 @@
 // Stand-in for the Java runtime classes (java.lang, java.io, java.util) that the engine's C#
-// port carries under Saxon.Ejava: only what 004 calls, each handing the work to .NET.
+// port carries under Saxon.Ejava: only what SaxonEej calls, each handing the work to .NET.
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 // Stand-in for the engine's function machinery (Saxon.Hej.functions, .registry, .hof): function
 // sets that hold entries by name and arity, and system functions made from those entries.
-// Engine functions that 004 only registers keep the plain SystemFunction body.
+// Engine functions that SaxonEej only registers keep the plain SystemFunction body.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -161,7 +161,7 @@ namespace Saxon.Hej.functions
             => node == null || node.getLocalPart() == null || node.getLocalPart().Length == 0 ? null : new QNameValue(node.getPrefix(), node.getNamespaceUri(), node.getLocalPart());
     }
 
-    /// <summary>fn:data, the one XPath 3.1 function that 004 makes by name.</summary>
+    /// <summary>fn:data, the one XPath 3.1 function that SaxonEej makes by name.</summary>
     internal class Data_1 : SystemFunction
     {
         public override Sequence call(XPathContext context, Sequence[] arguments)
@@ -214,7 +214,7 @@ namespace Saxon.Hej.functions
         protected string encodeFragmentIdentifier(GroundedValue fragment) => encode(fragment.getStringValue(), "!$&'()*+,;=:@/?");
     }
 
-    // Engine functions that 004's function sets register; the stand-in does not carry their logic.
+    // Engine functions that SaxonEej's function sets register; the stand-in does not carry their logic.
     public class Concat : SystemFunction { }
     public class Error : SystemFunction { }
     public class Remove : SystemFunction { }

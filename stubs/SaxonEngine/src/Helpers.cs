@@ -1,4 +1,4 @@
-// Stand-in for the engine port's helper classes (Saxon.Impl.Helpers) that 004 calls.
+// Stand-in for the engine port's helper classes (Saxon.Impl.Helpers) that SaxonEej calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Stand-in for more engine classes that 004's function sets call (Saxon.Hej.lib Feature,
+// Stand-in for more engine classes that SaxonEej's function sets call (Saxon.Hej.lib Feature,
 // Saxon.Hej.expr Literal/ErrorExpression/PackageData, Saxon.Hej.Controller, text-line reading,
 // glob filters, character checks).
 using System;

@@ -1,4 +1,4 @@
-// Stand-in markers for three engine namespaces that 004's files import (Saxon.Ejava.time in
+// Stand-in markers for three engine namespaces that SaxonEej's files import (Saxon.Ejava.time in
 // EnterpriseConfiguration, Saxon.Hej.xml in StyleNodeFactoryEE, Saxon.Hej.resource in
 // EXPathBinaryFunctionSet) but take no type from: a namespace exists only through a type in it.
 

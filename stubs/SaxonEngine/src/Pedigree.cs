@@ -1,5 +1,5 @@
 // Stand-in for the engine's pedigree maps (Saxon.Eej.xsltextn.pedigree), the focus-tracking and
-// mapping iterators, the type checker and the array/map function libraries that 004's XSLT
+// mapping iterators, the type checker and the array/map function libraries that SaxonEej's XSLT
 // extension instructions use.
 using System;
 using System.Collections.Generic;

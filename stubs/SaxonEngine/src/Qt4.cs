@@ -1,4 +1,4 @@
-// Stand-in for the XPath 4.0 functions that XPath40FunctionSet registers but 004 does not hold
+// Stand-in for the XPath 4.0 functions that XPath40FunctionSet registers but SaxonEej does not hold
 // (Saxon.Eej.functions.qt4 and the engine's Saxon.Hej.functions): registered only, their
 // calls answer with the plain SystemFunction body. Saxon.Impl.Helpers.ParseHtml likewise.
 using Saxon.Hej.functions;

@@ -1,5 +1,5 @@
 // Stand-in for the engine's query, stylesheet, mode and component classes (Saxon.Hej.query,
-// Saxon.Hej.trans, Saxon.Hej.expr.instruct): holders that let 004's calls pass; the stand-in
+// Saxon.Hej.trans, Saxon.Hej.expr.instruct): holders that let SaxonEej's calls pass; the stand-in
 // compiles no query or stylesheet.
 using System;
 using System.Collections.Generic;

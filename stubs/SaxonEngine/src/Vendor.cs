@@ -1,5 +1,5 @@
 // Stand-in for the engine classes behind the vendor (saxon:), binary and file function sets:
-// functions that 004 only registers keep the plain SystemFunction body; helpers that 004 calls
+// functions that SaxonEej only registers keep the plain SystemFunction body; helpers that SaxonEej calls
 // (byte and number conversions, encodings, time zones, the orphan node, names) do the work with .NET.
 using System;
 using System.Collections.Generic;
