@@ -288,14 +288,14 @@ public class CsvOperation : ICsvOperation
                 // Real date cells are taken as they are; text cells must match dateFormat exactly.
                 if (!string.IsNullOrEmpty(dateFormat))
                 {
-                    var cellValue = ws.Cell(row, colIndex);
-                    if (cellValue.DataType == XLDataType.DateTime)
+                    var cell = ws.Cell(row, colIndex);
+                    if (cell.DataType == XLDataType.DateTime)
                     {
-                        property.SetValue(record, cellValue.GetValue<DateTime>());
+                        property.SetValue(record, cell.GetValue<DateTime>());
                     }  
                     else
                     {
-                        var val = cellValue.GetText();
+                        var val = cell.GetText();
                         property.SetValue(record, DateTime.ParseExact(val, dateFormat, CultureInfo.InvariantCulture));
                     }
                 }

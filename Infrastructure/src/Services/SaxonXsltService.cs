@@ -23,13 +23,13 @@ namespace Briravan.ELedger.Desktop.Infrastructure.Services;
 /// </summary>
 public class SaxonXsltService : IXsltService
 {
-    private readonly XmlReaderSettings EDEFTER_SCHEMA_SCHEMA_VALIDATOR;
-    private readonly XmlReaderSettings EDEFTER_SCHEMA_SCHEMA_VALIDATOR_WITH_DS;
+    private readonly XmlReaderSettings _eDefterSchemaValidator;
+    private readonly XmlReaderSettings _eDefterWithDsSchemaValidator;
     private readonly ILogger<SaxonXsltService> _logger;
-    public SaxonXsltService(XmlReaderSettings eDefterSchemaSchemaValidator, XmlReaderSettings eDefterWithDsSchemaSchemaValidator, ILogger<SaxonXsltService> logger)
+    public SaxonXsltService(XmlReaderSettings eDefterSchemaValidator, XmlReaderSettings eDefterWithDsSchemaValidator, ILogger<SaxonXsltService> logger)
     {
-        EDEFTER_SCHEMA_SCHEMA_VALIDATOR = eDefterSchemaSchemaValidator;
-        EDEFTER_SCHEMA_SCHEMA_VALIDATOR_WITH_DS = eDefterWithDsSchemaSchemaValidator;
+        _eDefterSchemaValidator = eDefterSchemaValidator;
+        _eDefterWithDsSchemaValidator = eDefterWithDsSchemaValidator;
         _logger = logger;
     }
 
@@ -40,7 +40,7 @@ public class SaxonXsltService : IXsltService
     /// </summary>
     public Task<XsltServiceResponse<ValidationResponse>> ValidateAsync(ValidationRequest validationRequest)
     {
-        var EWorkingFileLoc = AppDomain.CurrentDomain.BaseDirectory;
+        var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
         if (validationRequest == null) throw new ArgumentNullException(nameof(validationRequest));
         if (validationRequest.Source is null) throw new ArgumentNullException(nameof(validationRequest.Source));
 
@@ -74,35 +74,35 @@ public class SaxonXsltService : IXsltService
             switch (validationRequest.SchematronValidationType)
             {
                 case Application.Constants.SchematronValidationType.YEVMIYE:
-                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_yevmiye.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(baseDirectory, "Assets/ebook/xsl/edefter_yevmiye.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.YEVMIYE_DS:
-                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_yevmiye_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(baseDirectory, "Assets/ebook/xsl/edefter_yevmiye_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.KEBIR:
-                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_kebir.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(baseDirectory, "Assets/ebook/xsl/edefter_kebir.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.KEBIR_DS:
-                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_kebir_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(baseDirectory, "Assets/ebook/xsl/edefter_kebir_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.BERAT:
-                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_berat.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(baseDirectory, "Assets/ebook/xsl/edefter_berat.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.BERAT_DS:
-                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_berat_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(baseDirectory, "Assets/ebook/xsl/edefter_berat_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.RAPOR:
-                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_rapor.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(baseDirectory, "Assets/ebook/xsl/edefter_rapor.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
 
                 case Application.Constants.SchematronValidationType.RAPOR_DS:
-                    using (var stylesheet = File.OpenRead(Path.Combine(EWorkingFileLoc, "Assets/ebook/xsl/edefter_rapor_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
+                    using (var stylesheet = File.OpenRead(Path.Combine(baseDirectory, "Assets/ebook/xsl/edefter_rapor_with_ds.xsl"))) processor.NewXsltCompiler().Compile(stylesheet).Load30().Transform(xsltStreamCheck, processor.NewSerializer(resultWriter));
                     break;
             }
         }
@@ -136,7 +136,7 @@ public class SaxonXsltService : IXsltService
                 case Application.Constants.SchemaValidationType.EDEFTER:
                     // The validating reader reports schema errors while loading, and Validate
                     // below checks the loaded tree again against the same schema set.
-                    using (var reader = XmlReader.Create(schemaStreamCheck, EDEFTER_SCHEMA_SCHEMA_VALIDATOR))
+                    using (var reader = XmlReader.Create(schemaStreamCheck, _eDefterSchemaValidator))
                     {
                         var document = XDocument.Load(reader, LoadOptions.SetLineInfo);
 
@@ -144,7 +144,7 @@ public class SaxonXsltService : IXsltService
                         // empty key. A prefix declared more than once keeps its first URI.
                         var nameSpaceList = document.Root.Attributes().Where(a => a.IsNamespaceDeclaration).GroupBy(a => a.Name.Namespace == XNamespace.None ? String.Empty : a.Name.LocalName, a => XNamespace.Get(a.Value)).ToDictionary(g => g.Key, g => g.First()).ToList();
 
-                        document.Validate(EDEFTER_SCHEMA_SCHEMA_VALIDATOR.Schemas, (a, e) =>
+                        document.Validate(_eDefterSchemaValidator.Schemas, (a, e) =>
                         {
                             
                             var message = e.Message;
@@ -162,13 +162,13 @@ public class SaxonXsltService : IXsltService
 
                     break;
                 case Application.Constants.SchemaValidationType.EDEFTER_DS:
-                    using (var reader = XmlReader.Create(schemaStreamCheck, EDEFTER_SCHEMA_SCHEMA_VALIDATOR_WITH_DS))
+                    using (var reader = XmlReader.Create(schemaStreamCheck, _eDefterWithDsSchemaValidator))
                     {
                         var document = XDocument.Load(reader, LoadOptions.SetLineInfo);
 
                         var nameSpaceList = document.Root.Attributes().Where(a => a.IsNamespaceDeclaration).GroupBy(a => a.Name.Namespace == XNamespace.None ? String.Empty : a.Name.LocalName, a => XNamespace.Get(a.Value)).ToDictionary(g => g.Key, g => g.First()).ToList();
 
-                        document.Validate(EDEFTER_SCHEMA_SCHEMA_VALIDATOR_WITH_DS.Schemas, (a, e) =>
+                        document.Validate(_eDefterWithDsSchemaValidator.Schemas, (a, e) =>
                         {
 
                             var message = e.Message;

@@ -147,42 +147,42 @@ public static class DependencyInjection
 
         // Shared imported schemas. A null target namespace makes each file use its own
         // targetNamespace.
-        var xmlTransformer = new XmlSchemaSet();
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"2006-10-25/bus/gl-bus-2006-10-25.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"2006-10-25/cor/gl-cor-2006-10-25.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"2006-10-25/gen/gl-gen-2006-10-25.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"2006-10-25/muc/gl-muc-2006-10-25.xsd"));
+        var sharedSchemas = new XmlSchemaSet();
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"2006-10-25/bus/gl-bus-2006-10-25.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"2006-10-25/cor/gl-cor-2006-10-25.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"2006-10-25/gen/gl-gen-2006-10-25.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"2006-10-25/muc/gl-muc-2006-10-25.xsd"));
 
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"2006-10-25/plt/case-c-b/gl-bus-content-2006-10-25.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"2006-10-25/plt/case-c-b/gl-cor-content-2006-10-25.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"2006-10-25/plt/case-c-b/gl-muc-content-2006-10-25.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"2006-10-25/plt/case-c-b/gl-plt-2006-10-25.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"2006-10-25/plt/case-c-b/gl-bus-content-2006-10-25.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"2006-10-25/plt/case-c-b/gl-cor-content-2006-10-25.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"2006-10-25/plt/case-c-b/gl-muc-content-2006-10-25.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"2006-10-25/plt/case-c-b/gl-plt-2006-10-25.xsd"));
 
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"edefter_ek.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"XAdES.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"XAdESv141.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"xbrl-instance-2003-12-31.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"edefter_ek.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"XAdES.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"XAdESv141.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"xbrl-instance-2003-12-31.xsd"));
 
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"xbrl-linkbase-2003-12-31.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"xl-2003-12-31.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"xlink-2003-12-31.xsd"));
-        xmlTransformer.Add((string)null, Path.Combine(xsdDirectory, @"xmldsig-core-schema.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"xbrl-linkbase-2003-12-31.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"xl-2003-12-31.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"xlink-2003-12-31.xsd"));
+        sharedSchemas.Add(null, Path.Combine(xsdDirectory, @"xmldsig-core-schema.xsd"));
 
-        var eDefterSchemaSchemaValidator = new XmlReaderSettings();
+        var eDefterSchemaValidator = new XmlReaderSettings();
         // Each validator gets its own root schema plus the shared set. Compile resolves
         // cross-schema references and throws XmlSchemaException if any stay unresolved.
-        eDefterSchemaSchemaValidator.Schemas.Add(null, Path.Combine(xsdDirectory, @"edefter.xsd"));
-        eDefterSchemaSchemaValidator.Schemas.Add(xmlTransformer);
-        eDefterSchemaSchemaValidator.Schemas.Compile();
+        eDefterSchemaValidator.Schemas.Add(null, Path.Combine(xsdDirectory, @"edefter.xsd"));
+        eDefterSchemaValidator.Schemas.Add(sharedSchemas);
+        eDefterSchemaValidator.Schemas.Compile();
 
         // Second validator, built from edefter_with_ds.xsd on the same shared set.
-        var eDefterWithDsSchemaSchemaValidator = new XmlReaderSettings();
-        eDefterWithDsSchemaSchemaValidator.Schemas.Add(null, Path.Combine(xsdDirectory, @"edefter_with_ds.xsd"));
-        eDefterWithDsSchemaSchemaValidator.Schemas.Add(xmlTransformer);
-        eDefterWithDsSchemaSchemaValidator.Schemas.Compile();
+        var eDefterWithDsSchemaValidator = new XmlReaderSettings();
+        eDefterWithDsSchemaValidator.Schemas.Add(null, Path.Combine(xsdDirectory, @"edefter_with_ds.xsd"));
+        eDefterWithDsSchemaValidator.Schemas.Add(sharedSchemas);
+        eDefterWithDsSchemaValidator.Schemas.Compile();
 
         // The service is scoped, but both validator settings objects are created once here and
         // shared by all scopes.
-        services.AddScoped<IXsltService, SaxonXsltService>(sp => new SaxonXsltService(eDefterSchemaSchemaValidator, eDefterWithDsSchemaSchemaValidator, sp.GetRequiredService<ILogger<SaxonXsltService>>()));
+        services.AddScoped<IXsltService, SaxonXsltService>(sp => new SaxonXsltService(eDefterSchemaValidator, eDefterWithDsSchemaValidator, sp.GetRequiredService<ILogger<SaxonXsltService>>()));
     }
 }
