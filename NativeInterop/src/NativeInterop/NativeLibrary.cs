@@ -13,13 +13,13 @@ namespace NativeInterop
         /// C dynamic lib  initialization 32-bit
         /// </summary>
         [DllImport("DeCryptDll", EntryPoint = "Initialize", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-        private static extern void Initialize();
+        private static extern void Initialize32();
 
         /// <summary>
         /// C dynamic lib  initialization 64-bit
         /// </summary>
         [DllImport("DeCryptDll64", EntryPoint = "Initialize", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-        private static extern void Initialize_64_Bit();
+        private static extern void Initialize64();
 
         /// <summary>
         /// Dynamic library initialization
@@ -30,7 +30,7 @@ namespace NativeInterop
             if (IntPtr.Size == 4)
                 Initialize_32_Bit();
             else
-                Initialize_64_Bit_StackFrame();
+                Initialize_64_Bit();
         }
 
         /// <summary>
@@ -40,13 +40,13 @@ namespace NativeInterop
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void Initialize_32_Bit()
         {
-            Initialize(); 
+            Initialize32(); 
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void Initialize_64_Bit_StackFrame()
+        private static void Initialize_64_Bit()
         {
-            Initialize_64_Bit(); 
+            Initialize64(); 
         }
     }
 }

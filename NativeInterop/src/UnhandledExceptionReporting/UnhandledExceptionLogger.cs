@@ -21,8 +21,8 @@ namespace UnhandledExceptionReporting
             {
                 LogToStdOut(e.ToString(), "unhandled", LogLevel.Error);
                 // The crash file sits beside the executing assembly, not the working directory.
-                string eee = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                using (StreamWriter sw = File.AppendText(Path.Combine(eee, "unhandle.log")))
+                string assemblyDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                using (StreamWriter sw = File.AppendText(Path.Combine(assemblyDirectory, "unhandle.log")))
                 {
                     sw.WriteLine(DateTime.Now);
                     sw.WriteLine("Exception stack trace: {0}", e);
@@ -32,21 +32,21 @@ namespace UnhandledExceptionReporting
                     sw.WriteLine();
                 }
             }
-            catch(Exception exe)
+            catch(Exception writeError)
             {
                 // Reached when the file cannot be opened or written; both the write error and the
                 // original event go to stdout.
                 try
                 {
-                    LogToStdOut(exe.ToString(), "unhandled", LogLevel.Error);
-                    LogToStdOut($"UnhandledException:" + e, "unhandled", LogLevel.Error);
+                    LogToStdOut(writeError.ToString(), "unhandled", LogLevel.Error);
+                    LogToStdOut("UnhandledException:" + e, "unhandled", LogLevel.Error);
                 }
-                catch(Exception exep)
+                catch(Exception stdOutError)
                 {
-                    string er = "Starter: " + exep;
+                    string message = "Starter: " + stdOutError;
                     // Caps the message at 32766 characters, (1 << 15) - 2, so an oversized
                     // exception text is cut rather than passed whole.
-                    LogToStdOut("SDW Server: " + er.Substring(0, er.Length > (1 << 15) - 2 ? (1 << 15) - 2 : er.Length), "unhandled", LogLevel.Error);
+                    LogToStdOut("SDW Server: " + message.Substring(0, message.Length > (1 << 15) - 2 ? (1 << 15) - 2 : message.Length), "unhandled", LogLevel.Error);
                 }
             }
         }
