@@ -62,8 +62,8 @@ namespace Saxon.Eej.serialize
             var tok = new StringTokenizer(order, " \t\n\r", false);
             while (tok.hasMoreTokens())
             {
-                string local = tok.nextToken();
-                if (local.Equals("*"))
+                string token = tok.nextToken();
+                if (token.Equals("*"))
                 {
                     // wildcard for non-matching attributes
                     seq += MIDDLE_GROUND;
@@ -71,7 +71,7 @@ namespace Saxon.Eej.serialize
                 else
                 {
                     // indicate that attributes with this name go in the list at a particular point.
-                    StructuredQName clark = StructuredQName.fromClarkName(local);
+                    StructuredQName clark = StructuredQName.fromClarkName(token);
                     // The prefix is left empty so that the lookup matches on URI and local name
                     // alone.
                     MapUtils.Put(knownAttributes, new FingerprintedQName("", clark.getNamespaceUri(), clark.getLocalPart()), seq++);
@@ -106,27 +106,27 @@ namespace Saxon.Eej.serialize
                         NodeName aname = a.getNodeName();
                         NodeName bname = b.getNodeName();
                         // MinValue marks an attribute name that is not in the list.
-                        int aa = MapUtils.GetOrDefault(knownAttributes, aname, int.MinValue);
-                        int bb = MapUtils.GetOrDefault(knownAttributes, bname, int.MinValue);
-                        if (aa != int.MinValue)
+                        int aRank = MapUtils.GetOrDefault(knownAttributes, aname, int.MinValue);
+                        int bRank = MapUtils.GetOrDefault(knownAttributes, bname, int.MinValue);
+                        if (aRank != int.MinValue)
                         {
-                            if (bb == int.MinValue)
+                            if (bRank == int.MinValue)
                             {
                                 // A listed name is compared with an unlisted one as if the
                                 // unlisted one held the middle rank.
-                                return aa.CompareTo(MIDDLE_GROUND);
+                                return aRank.CompareTo(MIDDLE_GROUND);
                             }
                             else
                             {
-                                return aa.CompareTo(bb);
+                                return aRank.CompareTo(bRank);
                             }
                         }
                         else
                         {
-                            if (bb != int.MinValue)
+                            if (bRank != int.MinValue)
                             {
                                 int xx = MIDDLE_GROUND;
-                                return xx.CompareTo(bb);
+                                return xx.CompareTo(bRank);
                             }
                             // The comparison is ordinal, which keeps the order the same in every
                             // culture.

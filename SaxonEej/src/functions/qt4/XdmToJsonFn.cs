@@ -231,7 +231,7 @@ namespace Saxon.Eej.functions.qt4
             {
                 int name = -1;
                 int count = 0;
-                bool exists = false;
+                bool hasRepeatedName = false;
                 // Remembers fingerprints already seen among this element's children. Any repeat
                 // clears uniqueness.
                 IntSet set = new IntHashSet();
@@ -254,7 +254,7 @@ namespace Saxon.Eej.functions.qt4
                         int fp = node.getFingerprint();
                         if (set.contains(fp))
                         {
-                            exists = true;
+                            hasRepeatedName = true;
                         }
                         count = count+1;
                         properties |= HAS_CHILD_ELEMENTS;
@@ -299,7 +299,7 @@ namespace Saxon.Eej.functions.qt4
                 {
                     properties |= HAS_DIVERSE_CHILD_ELEMENTS;
                 }
-                if (!exists)
+                if (!hasRepeatedName)
                 {
                     properties |= HAS_UNIQUE_CHILD_ELEMENTS;
                 }

@@ -59,7 +59,7 @@ namespace Saxon.Eej.functions.registry
                 SequenceType.SINGLE_BOOLEAN);
             // Key function for highest and lowest: maps one item to the atomic values it is ranked
             // by.
-            SpecificFunctionType ft = new SpecificFunctionType(
+            SpecificFunctionType keyFunctionType = new SpecificFunctionType(
                 [SequenceType.SINGLE_ITEM],
                 SequenceType.ATOMIC_SEQUENCE);
             // One node to zero or more nodes. This is the step that transitive-closure applies
@@ -206,13 +206,13 @@ namespace Saxon.Eej.functions.registry
                     AnyItemType.getInstance(), STAR, LATE)
                 .arg(0, AnyItemType.getInstance(), STAR, null)
                 .arg(1, BuiltInAtomicType.STRING, OPT, null));
-            // The third argument is the key function `ft`. Without it, items are compared as they
+            // The third argument is the key function `keyFunctionType`. Without it, items are compared as they
             // are, using the collation in the second argument when it is given.
             register("highest", 3, e => e.populate(() => new HighestOrLowest(),
                     AnyItemType.getInstance(), STAR, LATE)
                 .arg(0, AnyItemType.getInstance(), STAR, null)
                 .arg(1, BuiltInAtomicType.STRING, OPT, null)
-                .arg(2, ft, ONE, null));
+                .arg(2, keyFunctionType, ONE, null));
             register("identity", 1, e => e.populate(() => new IdentityFn(),
                     AnyItemType.getInstance(), STAR, 513)
                 .arg(0, AnyItemType.getInstance(), STAR, null));
@@ -280,7 +280,7 @@ namespace Saxon.Eej.functions.registry
                     AnyItemType.getInstance(), STAR, LATE)
                 .arg(0, AnyItemType.getInstance(), STAR, null)
                 .arg(1, BuiltInAtomicType.STRING, OPT, null)
-                .arg(2, ft, ONE, null));
+                .arg(2, keyFunctionType, ONE, null));
             register("matches", 3, e => e.populate(() => new Matches(),
                     BuiltInAtomicType.BOOLEAN, ONE)
                 .arg(0, BuiltInAtomicType.STRING, OPT, null)

@@ -51,16 +51,16 @@ namespace Saxon.Eej.ee.extfn.js
 			// unknown-attribute check.
 			foreach (AttributeInfo att in attributes()) {
 				NodeName name = att.getNodeName();
-				string f = name.getDisplayName();
-				if (f.Equals("select")) {
+				string attName = name.getDisplayName();
+				if (attName.Equals("select")) {
 					string sel = att.getValue();
 					select = makeExpression(sel, att);
 
-				} else if (f.Equals("on-completion")) {
+				} else if (attName.Equals("on-completion")) {
 					string sel = att.getValue();
 					onCompletion = makeExpression(sel, att);
 
-				} else if (f.Equals("on-failure")) {
+				} else if (attName.Equals("on-failure")) {
 					string sel = att.getValue();
 					onFailure = makeExpression(sel, att);
 

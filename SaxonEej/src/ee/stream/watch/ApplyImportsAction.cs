@@ -15,12 +15,12 @@ namespace Saxon.Eej.ee.stream.watch
         protected internal override Rule getRule(FleetingNode node)
         {
             Rule currentTemplateRule = getLocalContext().getCurrentTemplateRule();
-            int cte = currentTemplateRule.getMinImportPrecedence();
+            int minPrecedence = currentTemplateRule.getMinImportPrecedence();
             // Subtracting one excludes the running rule's own precedence: precedence 5 with
             // minimum 2 searches only rules of precedence 2 to 4.
-            int mte = currentTemplateRule.getPrecedence() - 1;
+            int maxPrecedence = currentTemplateRule.getPrecedence() - 1;
             return ((Mode)(object)getMode().getActor())
-                .getRule(node, cte, mte, getContext());
+                .getRule(node, minPrecedence, maxPrecedence, getContext());
         }
     }
 }
