@@ -125,8 +125,7 @@ namespace Saxon.Eej.serialize
                         {
                             if (bRank != int.MinValue)
                             {
-                                int xx = MIDDLE_GROUND;
-                                return xx.CompareTo(bRank);
+                                return MIDDLE_GROUND.CompareTo(bRank);
                             }
                             // The comparison is ordinal, which keeps the order the same in every
                             // culture.

@@ -125,7 +125,6 @@ namespace Saxon.Eej.ee.schema {
         }
 
         public override FunctionItem getFacetAsFunctionItem() {
-            PreprocessFacet thisFacet = this;
             return new CallableFunction(
                 1,
                 new CallableDelegate((context, arguments) => {
@@ -135,7 +134,7 @@ namespace Saxon.Eej.ee.schema {
                         case "class":
                             return new StringValue(getName());
                         case "implementation":
-                            return new ObjectValue<PreprocessFacet>(thisFacet);
+                            return new ObjectValue<PreprocessFacet>(this);
                         case "action":
                             return action.getComponentAsFunction();
                         case "reverse action":

@@ -401,7 +401,7 @@ namespace Saxon.Eej.ee.schema {
                 // problem arising in "override.xsl" means the problem is in the schema document, not in the stylesheet
                 locator = new Loc("schema_document_resulting_from_override_processing", -1, -1);
             }
-            XmlProcessingIncident fe = (XmlProcessingIncident)new XmlProcessingIncident(message, errorCode, locator).asWarning();
+            XmlProcessingIncident fe = new XmlProcessingIncident(message, errorCode, locator).asWarning();
             getErrorReporter().report(fe);
         }
 

@@ -21,7 +21,7 @@ namespace Saxon.Eej.functions.qt4
 			StringCollator collator = getStringCollator();
 			DuplicateValues.DuplicatesIterator iterator = new DuplicateValues.DuplicatesIterator(arguments[0].iterate(), collator, context);
 			// Stops at the first duplicate and closes the input instead of reading the rest.
-			if ((AtomicValue)iterator.next() != null)
+			if (iterator.next() != null)
 			{
 				iterator.close();
 				return BooleanValue.FALSE;

@@ -21,7 +21,7 @@ namespace Saxon.Eej.functions.qt4
 			// coerced to a boolean result.
 			if (arguments.Length <= 1)
 			{
-				FunctionItem f = (FunctionItem)makeFunction40("identity", getRetainedStaticContext(), 1);
+				FunctionItem f = makeFunction40("identity", getRetainedStaticContext(), 1);
 				SpecificFunctionType sft = new SpecificFunctionType(new SequenceType[] { SequenceType.SINGLE_ITEM }, SequenceType.SINGLE_BOOLEAN);
 				predicate = new CoercedFunction(f, sft, false);
 			}
@@ -29,11 +29,10 @@ namespace Saxon.Eej.functions.qt4
 			{
 				predicate = (FunctionItem)arguments[1].head();
 			}
-			FunctionItem function = predicate;
 			Item it;
 			while ((it = iter.next()) != null)
 			{
-				if (!((BooleanValue)dynamicCall(function, context, new Sequence[] { it }).head()).getBooleanValue())
+				if (!((BooleanValue)dynamicCall(predicate, context, new Sequence[] { it }).head()).getBooleanValue())
 				{
 					// Stops at the first false and closes the input.
 					iter.close();

@@ -19,7 +19,7 @@ namespace Saxon.Eej.ee.stream.watch
             // Subtracting one excludes the running rule's own precedence: precedence 5 with
             // minimum 2 searches only rules of precedence 2 to 4.
             int maxPrecedence = currentTemplateRule.getPrecedence() - 1;
-            return ((Mode)(object)getMode().getActor())
+            return ((Mode)getMode().getActor())
                 .getRule(node, minPrecedence, maxPrecedence, getContext());
         }
     }
