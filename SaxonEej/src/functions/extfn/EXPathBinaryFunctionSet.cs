@@ -1565,8 +1565,8 @@ namespace Saxon.Eej.functions.extfn
                 // Sign extension for short values: when the top bit is set, all bits above 8 *
                 // length are forced on. For one octet 0xFF, unpack gives 255, the mask is -256,
                 // and 255 | -256 is -1.
-                long override_ = isNeg ? -(1L << (8 * length)) : 0;
-                return new Int64Value(unpack(@in, offset, length, bigEnd) | override_);
+                long signBits = isNeg ? -(1L << (8 * length)) : 0;
+                return new Int64Value(unpack(@in, offset, length, bigEnd) | signBits);
             }
 
             private BigInteger bigIntegerFromBytes(int offset, int len, byte[] @in, bool bigEnd)

@@ -617,10 +617,10 @@ namespace Saxon.Eej.functions.extfn
 
             // The result is canonical and always ends with a separator. For example, "/a/b/c.xsl"
             // gives parent "/a/b", which is returned as "/a/b/".
-            File f = toFile(path);
+            File file = toFile(path);
             try {
-                File f2 = new File(f.getParent());
-                return f2.getCanonicalPath() + File.separator;
+                File parentDir = new File(file.getParent());
+                return parentDir.getCanonicalPath() + File.separator;
             } catch (IOException err) {
                 // fall through
             }
@@ -1297,8 +1297,8 @@ namespace Saxon.Eej.functions.extfn
 
                 File file = toFile(path);
                 try {
-                    File f2 = new File(file.getParent());
-				    return new StringValue(f2.getCanonicalPath() + File.separator);
+                    File parentDir = new File(file.getParent());
+				    return new StringValue(parentDir.getCanonicalPath() + File.separator);
                 } catch (IOException err) {
                     throw handleIOError(err);
                 }
@@ -1376,10 +1376,10 @@ namespace Saxon.Eej.functions.extfn
                 } else {
                     uri = UriUtils.Normalize(toFile(path).toURI());
                 }
-                return new AnyURIValue(escapeCS(uri.ToString()));
+                return new AnyURIValue(escapeUri(uri.ToString()));
             }
 
-            private static String escapeCS(String s)
+            private static String escapeUri(String s)
             {
                 // Characters that are not allowed in a URI, such as spaces, are percent-escaped,
                 // so "a b" becomes "a%20b".

@@ -1055,8 +1055,8 @@ using Saxon.Impl.Helpers;
             {
                 try
                 {
-                    StringValue bin = (StringValue)arguments[0].head();
-                    if (bin == null)
+                    StringValue input = (StringValue)arguments[0].head();
+                    if (input == null)
                     {
                         return EmptySequence.getInstance();
                     }
@@ -1066,7 +1066,7 @@ using Saxon.Impl.Helpers;
                     // encoding cannot represent are handled by that Encoding's own fallback.
                     Encoding encoding = StringUtils.EncodingForName(encname.getStringValue());
                     byte[] bytes = encoding
-                            .GetBytes(bin.getStringValue());
+                            .GetBytes(input.getStringValue());
                     return new Base64BinaryValue(bytes);
                 }
                 catch (IOException io)
@@ -1082,8 +1082,8 @@ using Saxon.Impl.Helpers;
             {
                 try
                 {
-                    StringValue bin = (StringValue)arguments[0].head();
-                    if (bin == null)
+                    StringValue input = (StringValue)arguments[0].head();
+                    if (input == null)
                     {
                         return EmptySequence.getInstance();
                     }
@@ -1091,7 +1091,7 @@ using Saxon.Impl.Helpers;
                     StringValue encname = (StringValue)arguments[1].head();
                     Encoding encoding = StringUtils.EncodingForName(encname.getStringValue());
                     byte[] bytes = encoding
-                            .GetBytes(bin.getStringValue());
+                            .GetBytes(input.getStringValue());
                     return new HexBinaryValue(bytes);
                 }
                 catch (IOException io)
@@ -1224,13 +1224,13 @@ using Saxon.Impl.Helpers;
             {
                 // The tree holding the argument node supplies its unparsed entity names.
                 IEnumerator<string> ids = ((NodeInfo)arguments[0].head()).getTreeInfo().getUnparsedEntityNames();
-                IList<StringValue> it = new List<StringValue>();
+                IList<StringValue> names = new List<StringValue>();
                 while (ids.MoveNext())
                 {
-                    it.Add(new StringValue(ids.Current));
+                    names.Add(new StringValue(ids.Current));
                 }
 
-                return SequenceExtent.makeSequenceExtent<StringValue>(it);
+                return SequenceExtent.makeSequenceExtent<StringValue>(names);
             }
         }
 
