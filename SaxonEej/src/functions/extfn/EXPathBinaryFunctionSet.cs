@@ -782,7 +782,7 @@ namespace Saxon.Eej.functions.extfn
             {
                 StringValue value = (StringValue)arguments[0].head();
                 if (value == null) { return EmptySequence.getInstance(); }
-                String str = ((AtomicValue)value.head()).getStringValue();
+                String str = value.head().getStringValue();
 
                 String encoding;
                 if (arguments.Length < 2)
@@ -851,7 +851,7 @@ namespace Saxon.Eej.functions.extfn
                 }
                 else
                 {
-                    return new Int64Value((long)found);
+                    return new Int64Value(found);
                 }
             }
         }
@@ -1403,7 +1403,7 @@ namespace Saxon.Eej.functions.extfn
                         // The carry is the top shift bits of the next octet brought down into the
                         // low end of this one. The last octet has no successor, so it gets 0. For
                         // 01 80 shifted by 1, the result is 03 00.
-                        carry = (outdex == (length - 1) ? carry = 0 : (byte)(Utils.unsignedRightShift((int)input[outdex + 1], rightshift)));
+                        carry = (outdex == (length - 1) ? (byte)0 : (byte)(Utils.unsignedRightShift((int)input[outdex + 1], rightshift)));
                         result[index] = (byte)((input[outdex] << shift) | carry);
                         index++;
                         outdex++;

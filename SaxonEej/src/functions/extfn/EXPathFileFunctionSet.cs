@@ -582,8 +582,7 @@ namespace Saxon.Eej.functions.extfn
         /// </summary>
         private static XPathException handleIOError(IOException err) {
             XPathException e = new XPathException(err);
-            String code = EXPathFileFunctionSet.ERROR_IO;
-            e.setErrorCodeQName(new StructuredQName("file", EXPathFileFunctionSet.ERROR_NAMESPACE, code));
+            e.setErrorCodeQName(new StructuredQName("file", EXPathFileFunctionSet.ERROR_NAMESPACE, EXPathFileFunctionSet.ERROR_IO));
             throw e;
         }
 

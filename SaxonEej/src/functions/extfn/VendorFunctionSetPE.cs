@@ -685,7 +685,7 @@ using Saxon.Impl.Helpers;
                 {
                     // The mask keeps each value within 0-255, and the result is typed as
                     // xs:unsignedByte rather than plain xs:integer.
-                    members[i] = Int64Value.makeDerived(255 & (int)bytes[i], BuiltInAtomicType.UNSIGNED_BYTE);
+                    members[i] = Int64Value.makeDerived(255 & bytes[i], BuiltInAtomicType.UNSIGNED_BYTE);
                 }
 
                 return new SequenceExtent.Of<Item>(members);
@@ -899,7 +899,7 @@ using Saxon.Impl.Helpers;
                 {
                     // The mask keeps each value within 0-255 and the result is typed as
                     // xs:unsignedByte, the same as in Base64BinaryToOctets.
-                    members[i] = Int64Value.makeDerived(255 & (int)bytes[i], BuiltInAtomicType.UNSIGNED_BYTE);
+                    members[i] = Int64Value.makeDerived(255 & bytes[i], BuiltInAtomicType.UNSIGNED_BYTE);
                 }
 
                 return new SequenceExtent.Of<Item>(members);
