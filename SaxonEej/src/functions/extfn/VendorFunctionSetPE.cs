@@ -143,7 +143,7 @@ using Saxon.Impl.Helpers;
             // eval and evaluate accept arities from 1 to 10. Argument 0 is the expression and up
             // to nine further sequences follow, so each arity up to 10 needs its own arg entry.
             register("eval", 1, 10, e => e
-                .populate(() => new Eval(), AnyItemType.getInstance(), STAR, 4)
+                .populate(() => new Eval(), AnyItemType.getInstance(), STAR, FOCUS)
                 .arg(0, JavaExternalObjectType.of(typeof(Evaluate.PreparedExpression)), ONE, null)
                 .arg(1, AnyItemType.getInstance(), STAR, null)
                 .arg(2, AnyItemType.getInstance(), STAR, null)
@@ -156,7 +156,7 @@ using Saxon.Impl.Helpers;
                 .arg(9, AnyItemType.getInstance(), STAR, null));
 
             register("evaluate", 1, 10, e => e
-                .populate(() => new Evaluate(), AnyItemType.getInstance(), STAR, 4)
+                .populate(() => new Evaluate(), AnyItemType.getInstance(), STAR, FOCUS)
                 .arg(0, BuiltInAtomicType.STRING, ONE, null)
                 .arg(1, AnyItemType.getInstance(), STAR, null)
                 .arg(2, AnyItemType.getInstance(), STAR, null)
