@@ -137,12 +137,12 @@ namespace Saxon.Eej.config
                         }
                         try
                         {
-                            int a = Utils.ParseInt(stringVal.Substring(0, comma));
-                            int b = Utils.ParseInt(stringVal.Substring(comma + 1));
+                            int min = Utils.ParseInt(stringVal.Substring(0, comma));
+                            int max = Utils.ParseInt(stringVal.Substring(comma + 1));
                             // setOccurrenceLimits rejects values where min is less than 1 or min
                             // is not less than max. Its IllegalArgumentException is not caught
                             // here, so it passes through with its own message.
-                            setOccurrenceLimits(a, b);
+                            setOccurrenceLimits(min, max);
                         }
                         catch (NumberFormatException e)
                         {
@@ -512,13 +512,13 @@ namespace Saxon.Eej.config
             // and clearSchemaCache take.
             lock (this)
             {
-                int loc = getNamespaceStatus(expected);
+                int status = getNamespaceStatus(expected);
                 // A schema is read only when its namespace is Unavailable, or when it is already
                 // Loaded and MULTIPLE_SCHEMA_IMPORTS is on. Surrogate and Sealed namespaces, or
                 // Loaded ones with that option off, return the expected namespace without reading
                 // anything.
-                if (loc == NamespaceStatus.Unavailable ||
-                        (loc == NamespaceStatus.Loaded && getConfigurationProperty(Feature<bool>.MULTIPLE_SCHEMA_IMPORTS)))
+                if (status == NamespaceStatus.Unavailable ||
+                        (status == NamespaceStatus.Loaded && getConfigurationProperty(Feature<bool>.MULTIPLE_SCHEMA_IMPORTS)))
                 {
                     SchemaCompiler compiler = newSchemaCompiler();
                     if (pipe.getErrorReporter() != null)
@@ -615,10 +615,10 @@ namespace Saxon.Eej.config
                         compiler.setErrorReporter(errorReporter);
                     }
 
-                    PipelineConfiguration pipe0 = makePipelineConfiguration();
-                    pipe0.setErrorReporter(errorReporter != null ? errorReporter : makeErrorReporter());
-                    pipe0.setHostLanguage(Saxon.Api.HostLanguage.XML_SCHEMA);
-                    SchemaDocument schemaDoc = SchemaReader.read(schemaSource, compiler, pipe0, null);
+                    PipelineConfiguration pipe = makePipelineConfiguration();
+                    pipe.setErrorReporter(errorReporter != null ? errorReporter : makeErrorReporter());
+                    pipe.setHostLanguage(Saxon.Api.HostLanguage.XML_SCHEMA);
+                    SchemaDocument schemaDoc = SchemaReader.read(schemaSource, compiler, pipe, null);
 
                     // A schema document that holds a compiled export is imported directly and
                     // returns early, so validation and the status update below are skipped for it.
@@ -1215,9 +1215,9 @@ namespace Saxon.Eej.config
 
                 if (validationOptions.isCheckEntityReferences())
                 {
-                    EntityValidator ch = new EntityValidator(r);
-                    ch.setValidationContext(vc);
-                    r = ch;
+                    EntityValidator entityValidator = new EntityValidator(r);
+                    entityValidator.setValidationContext(vc);
+                    r = entityValidator;
                 }
 
                 // The invalidity handler has to be set before the validators below are given this
@@ -1659,9 +1659,9 @@ namespace Saxon.Eej.config
         ///
         public override SchemaURIResolver makeSchemaURIResolver(JJ_ResourceResolver resolver)
         {
-            StandardSchemaResolver jrr = new StandardSchemaResolver(this);
-            jrr.setResourceResolver(resolver);
-            return jrr;
+            StandardSchemaResolver schemaResolver = new StandardSchemaResolver(this);
+            schemaResolver.setResourceResolver(resolver);
+            return schemaResolver;
         }
 
         ///
