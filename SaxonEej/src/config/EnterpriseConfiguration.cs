@@ -1089,8 +1089,7 @@ namespace Saxon.Eej.config
             IList<TypeReference> memberTypeRefs = new List<TypeReference>(memberTypes.Count);
             foreach (AtomicType a in memberTypes)
             {
-                TypeReference ref0 = new TypeReference(a.getFingerprint(), this, Loc.NONE);
-                memberTypeRefs.Add(ref0);
+                memberTypeRefs.Add(new TypeReference(a.getFingerprint(), this, Loc.NONE));
             }
             UserUnionType result = new UserUnionType(this);
             StringBuilder sb = new StringBuilder(256);
@@ -1292,7 +1291,7 @@ namespace Saxon.Eej.config
                 // copied nodes is kept.
                 pipe.setCopyInformee(locationCopier.notifyElementNode);
 
-                ((ValidationContext)vc).startValidation(systemId);
+                vc.startValidation(systemId);
 
                 return v;
 
