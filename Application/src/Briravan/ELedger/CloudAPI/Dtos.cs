@@ -1,7 +1,8 @@
 namespace Briravan.ELedger.CloudAPI;
 
-// Bodies the cloud service returns or takes beside the generated ones in _.g.cs; the client writes
-// and reads them in camelCase with enums as strings (ELedgerCloudAPIClient.JsonSettings).
+// Bodies the cloud service returns or takes beside the generated ones in
+// ELedgerCloudAPIContracts.g.cs; the client writes and reads them in camelCase with enums as
+// strings (ELedgerCloudAPIClient.JsonSettings).
 
 public class AccountInformationDto
 {
