@@ -74,7 +74,7 @@ namespace Briravan.ELedger.Desktop.Application.Common.Extensions
                             EntriesType = new EntriesType()
                             {
                                 contextRef = contextRef,
-                                Value = (entriesType)(contextRef == contextRef.journal_context ? entriesType.yevmiyedefter : entriesType.buyukdefter)
+                                Value = contextRef == contextRef.journal_context ? entriesType.yevmiyedefter : entriesType.buyukdefter
                             },
                             Language = new Language() { contextRef = contextRef, Value = "iso639:tr" },
                             CreationDate = new CreationDate() { contextRef = contextRef, Value = creationDate },

@@ -80,8 +80,7 @@ public class JournalCreateConsumer : IConsumer<ELedgerQueueReadedAndAnalyzedInte
                         var itemData = await _csvOperation.ReadFromCsvAsync<ELedgerBaseLine>(chunk.FilePath);
                         var data = itemData.AsParallel().AsOrdered();
 
-                        var itemPeriod = message.MessageELedgerQueueDto.GetPeriod(chunks, chunkIndex);
-                        var (periodCoveredStart, periodCoveredEnd) = itemPeriod;
+                        var (periodCoveredStart, periodCoveredEnd) = message.MessageELedgerQueueDto.GetPeriod(chunks, chunkIndex);
                         // Each part gets the next unique id after the server's last one, by
                         // position in the list: last 41 gives 42, 43, ... for chunks 0, 1, ...
                         var uniqueId = sequence.LastUniqueId + chunkIndex + 1; //server bu operasyon sırasında değiştiği için queueden aktarılan son uniqueId'si güncelleniyor.

@@ -6,9 +6,7 @@ using Briravan.ELedger.Desktop.Application.Constants;
 using Briravan.ELedger.Desktop.Application.Common.Interfaces;
 using Briravan.ELedger.Desktop.Application.Common.Exceptions;
 using Briravan.ELedger.Desktop.Application.Common.Extensions;
-using System.
-
-Globalization;
+using System.Globalization;
 using System.Text.Json;
 
 namespace Briravan.ELedger.Desktop.Application.ELedgerQueues.Commands.CreateBackupQueue;

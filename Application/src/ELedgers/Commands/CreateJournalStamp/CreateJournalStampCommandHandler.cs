@@ -72,7 +72,6 @@ public class CreateJournalStampCommandHandler : IRequestHandler<CreateJournalSta
 
         // Throws if the requested division is not in this journal.
         var activeDivision = eLedgerJournal.Divisions.First(x => x.Id == request.ELedgerDivisionId);
-        var activeStatus = activeDivision.ELedgerDivisionStatus;
         // Totals are summed over every division of the journal, so the tax figures cover the whole
         // month and not only the active division.
         var divisionDetails = eLedgerJournal.Divisions.SelectMany(x => x.DivisionDetails).ToList();
@@ -120,7 +119,7 @@ public class CreateJournalStampCommandHandler : IRequestHandler<CreateJournalSta
         {
             contextRef = contextRef.journal_context,
             unitRef = unitRef.countable,
-            Value = Math.Round((decimal)activeDivision.BookSize / 1024m / 1024m, 2)
+            Value = Math.Round(activeDivision.BookSize / 1024m / 1024m, 2)
         };
 
         // A fresh id for every run, so rebuilding the stamp gives a new UniqueID, and the same id
@@ -184,7 +183,7 @@ public class CreateJournalStampCommandHandler : IRequestHandler<CreateJournalSta
                     var sortedJournalDivisions = eLedgerJournal.Divisions.OrderBy(x => x.PeriodCoveredStart).ToList();
                     
                     var combinedStampData = eledgerStampDocument.GetReportDocumentFromJournal(sortedJournalDivisions.First().PeriodCoveredStart.DateTime, sortedJournalDivisions.Last().PeriodCoveredEnd.DateTime, eLedgerJournal);
-                    var resultContent = _gibDocumentSerializer.SerializeToByte(combinedStampData,"defterraporu.xslt", null, false).ToArray().CompressFile(eLedgerJournal.ReportDocumentPackageName + ".xml");
+                    var resultContent = _gibDocumentSerializer.SerializeToByte(combinedStampData,"defterraporu.xslt", null, false).CompressFile(eLedgerJournal.ReportDocumentPackageName + ".xml");
                     using (MemoryStream unSignedCombinedStampContent = new MemoryStream(resultContent))
                     {
 
@@ -215,7 +214,7 @@ public class CreateJournalStampCommandHandler : IRequestHandler<CreateJournalSta
             LineNumber = new LineNumber() { contextRef = contextRef.journal_context, Value = lineNumber.ToString() },
             Account = new Account()
             {
-                AccountMainID = new AccountMainID() { contextRef = contextRef.journal_context, Value = mainAccountCode.ToString() },
+                AccountMainID = new AccountMainID() { contextRef = contextRef.journal_context, Value = mainAccountCode },
                 AccountMainDescription = new AccountMainDescription() { contextRef = contextRef.journal_context, Value = mainAccountDesc },
                 AccountSub = null
             },

@@ -133,7 +133,7 @@ public class CreateLedgerStampCommandHandler : IRequestHandler<CreateLedgerStamp
         {
             contextRef = contextRef.ledger_context,
             unitRef = unitRef.countable,
-            Value = Math.Round(((decimal)activeDivision.BookSize / (decimal)1024 / (decimal)1024), 2)
+            Value = Math.Round(activeDivision.BookSize / 1024m / 1024m, 2)
         };
 
         // The same identifier goes into the document and the status update so the two can be
@@ -200,7 +200,7 @@ public class CreateLedgerStampCommandHandler : IRequestHandler<CreateLedgerStamp
                 AccountMainID = new AccountMainID
                 {
                     contextRef = contextRef.ledger_context,
-                    Value = mainAccountCode.ToString()
+                    Value = mainAccountCode
                 },
                 AccountMainDescription = new AccountMainDescription
                 {
