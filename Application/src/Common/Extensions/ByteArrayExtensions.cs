@@ -55,7 +55,7 @@ namespace Briravan.ELedger.Desktop.Application.Common.Extensions
         {
             using MemoryStream compressedFileStream = new();
             // Holds the entry names already written, for duplicate detection.
-            var list = new List<string>();
+            var entryNames = new List<string>();
             using (ZipArchive zipArchive = new(compressedFileStream, ZipArchiveMode.Create))
             {
                 foreach (ZipInfo entryFile in entryFiles)
@@ -66,16 +66,16 @@ namespace Briravan.ELedger.Desktop.Application.Common.Extensions
                     var originalTitle = entryFile.EntryName;
                     // Without renaming, a repeated name throws instead of writing two entries with
                     // the same name.
-                    if (!list.Any(x => x == originalTitle) || renameAlReadyExistFiles)
+                    if (!entryNames.Any(x => x == originalTitle) || renameAlReadyExistFiles)
                     {
-                        while (list.Any(x => x == originalTitle))
+                        while (entryNames.Any(x => x == originalTitle))
                         {
                             number++;
                             originalTitle = Path.GetFileNameWithoutExtension(entryFile.EntryName) + " (" + number + ")" + Path.GetExtension(entryFile.EntryName);
                         }
                         if (number != 0)
                             entryFile.EntryName = Path.GetFileNameWithoutExtension(entryFile.EntryName) + " (" + number + ")" + Path.GetExtension(entryFile.EntryName);
-                        list.Add(entryFile.EntryName);
+                        entryNames.Add(entryFile.EntryName);
                     }
                     else
                         throw new Exception("Aynı dosya isimleri bir ZIP içerisinde olamaz");

@@ -91,7 +91,7 @@ public class LedgerCreateConsumer : IConsumer<ELedgerQueueReadedAndAnalyzedInteg
                 var partLineNumber = accountLastLineNumber + chunks.Where(x => x.PartNumber < chunks.IndexOf(item) + 1).Sum(x => x.ChunkSize);
                 // With period start March 2024 and id 8 this gives KEB202403000008.
                 var uniqueId = $"KEB{periodCoveredStart.Year}{periodCoveredStart.Month.ToString().PadLeft(2, '0')}{id.ToString().PadLeft(6, '0')}";
-                var xbrlProp = branch.GetELedgerDocument(contextRef.ledger_context, account, accountants, periodCoveredStart, periodCoveredEnd, uniqueId);
+                var ledgerDocument = branch.GetELedgerDocument(contextRef.ledger_context, account, accountants, periodCoveredStart, periodCoveredEnd, uniqueId);
                 
                 // Lines are grouped by main account and then by sub account, and each sub-account
                 // group becomes one entry header. Ordering by entry counter fixes the sequence of
@@ -99,23 +99,23 @@ public class LedgerCreateConsumer : IConsumer<ELedgerQueueReadedAndAnalyzedInteg
                 var dataByMainAccount = data.OrderBy(x => x.MainAccountCode).ThenBy(x => x.EntryNumberCounter).GroupBy(x => x.MainAccountCode).ToList();
                 decimal totalDebit = 0;
                 decimal totalCredit = 0;
-                foreach (var item1 in dataByMainAccount)
+                foreach (var mainAccountGroup in dataByMainAccount)
                 {
-                    foreach (var item2 in item1.ToList().GroupBy(x => x.SubAccountCode))
+                    foreach (var subAccountGroup in mainAccountGroup.ToList().GroupBy(x => x.SubAccountCode))
                     {
-                        var entryHeader = item2.First();
-                        var (debit, credit) = item2.GetDebitCredit();
+                        var headerLine = subAccountGroup.First();
+                        var (debit, credit) = subAccountGroup.GetDebitCredit();
                         totalDebit += debit;
                         totalCredit += credit;
                         entryHeaderCount++;
-                        EntryHeader ledgerEntryHeader = entryHeader.GetLedgerEntryHeader(branch, debit, credit);
-                        foreach (var item3 in item2.OrderBy(x => x.EntryNumberCounter))
+                        EntryHeader ledgerEntryHeader = headerLine.GetLedgerEntryHeader(branch, debit, credit);
+                        foreach (var line in subAccountGroup.OrderBy(x => x.EntryNumberCounter))
                         {
                             partLineNumber++;
-                            ledgerEntryHeader.EntryDetail.Add(item3.GetLedgerEntryDetail(partLineNumber));
+                            ledgerEntryHeader.EntryDetail.Add(line.GetLedgerEntryDetail(partLineNumber));
                         }
 
-                        xbrlProp.Xbrli.AccountingEntries.EntryHeader.Add(ledgerEntryHeader);
+                        ledgerDocument.Xbrli.AccountingEntries.EntryHeader.Add(ledgerEntryHeader);
                     }
                 }
 
@@ -123,11 +123,11 @@ public class LedgerCreateConsumer : IConsumer<ELedgerQueueReadedAndAnalyzedInteg
                 // already stored.
                 var fileName = $"{baseDirectory}{Path.DirectorySeparatorChar}{message.MessageELedgerQueueDto.GetFileName(accountInformation.PartyIdentification, branch, chunks, false, cloudDivisions.Count, chunks.IndexOf(item))}";
                 var uuid = Guid.NewGuid();
-                var content = _gibDocumentSerializer.SerializeToByte(xbrlProp, "kebir.xslt");
+                var content = _gibDocumentSerializer.SerializeToByte(ledgerDocument, "kebir.xslt");
 
                 // The stamp shares the uuid sent with the division, which keeps the two tied
                 // together.
-                var stampDocument = xbrlProp.GetStampFromLedger(account.TaxDetailIncluded, uuid);
+                var stampDocument = ledgerDocument.GetStampFromLedger(account.TaxDetailIncluded, uuid);
 
                 var schemaSchematronCheckResponse = await _xsltService
                   .ValidateAsync(new ValidationRequest

@@ -192,10 +192,10 @@ namespace Briravan.ELedger.Desktop.Application.ELedgerQueues.Queries.CheckELedge
             // An entry balances when its "D" amounts equal its "C" amounts. For example, D 100 and
             // C 60 + 30 gives 100 against 90, so it is reported. Lines with any other type add 0
             // to both sides. Unlike the per-line checks, this list is not capped at ten.
-            var list = entryNumberGroupedList.ToList().Where(x => x.Sum(a => a.DebitCreditType == "D" ? a.Amount : 0) != x.Sum(a => a.DebitCreditType == "C" ? a.Amount : 0))
+            var unbalancedEntries = entryNumberGroupedList.ToList().Where(x => x.Sum(a => a.DebitCreditType == "D" ? a.Amount : 0) != x.Sum(a => a.DebitCreditType == "C" ? a.Amount : 0))
                 .Select(x => new { EntryNumberCounter = x.Key, DebitTotal = x.Sum(a => a.DebitCreditType == "D" ? a.Amount : 0), CreditTotal = x.Sum(a => a.DebitCreditType == "C" ? a.Amount : 0) }).ToList();
 
-            entryNumberCounterErrors.Errors.AddRange(list.Select(x => _localizer.Localize(localizerPrefix + ".entry_number_counter.not_equal_debit_credit_totals", [x.EntryNumberCounter, x.DebitTotal, x.CreditTotal])));
+            entryNumberCounterErrors.Errors.AddRange(unbalancedEntries.Select(x => _localizer.Localize(localizerPrefix + ".entry_number_counter.not_equal_debit_credit_totals", [x.EntryNumberCounter, x.DebitTotal, x.CreditTotal])));
 
             // The grouped entry-number error is added even when empty. Empty error objects are
             // filtered out before the response is built.

@@ -170,13 +170,13 @@ public class CreateJournalStampCommandHandler : IRequestHandler<CreateJournalSta
                 {
                     stampMemoryStreamContent.Position = 0;
 
-                    var samplerSource = Encoding.UTF8.GetString(stampContent);
+                    var stampXml = Encoding.UTF8.GetString(stampContent);
                     // Moves every field from the journal context to the "now" context by plain
                     // text replacement, so it depends on the exact attribute spelling in the
                     // serialized XML.
-                    var sampleDestination = samplerSource.Replace("contextRef=\"journal_context\"", "contextRef=\"now\"");
+                    var nowContextStampXml = stampXml.Replace("contextRef=\"journal_context\"", "contextRef=\"now\"");
 
-                    var eledgerStampDocument = _gibDocumentSerializer.DeSerialize<ELedgerStampDocument>(sampleDestination);
+                    var eledgerStampDocument = _gibDocumentSerializer.DeSerialize<ELedgerStampDocument>(nowContextStampXml);
 
                     // The report period runs from the earliest division start to the end of the
                     // last one in start order.

@@ -39,10 +39,10 @@ public class CreateLedgerStampCommandHandler : IRequestHandler<CreateLedgerStamp
 
         // The latest part must end on the month's last day, compared at the first hour so time of
         // day does not matter, e.g. period 2 of 2024 gives 29 February 00:00.
-        var lastBeratMonthBeginHour = new DateTime(request.Year, request.Period, 1).LastDayOfMont().FirstHour();
+        var monthLastDay = new DateTime(request.Year, request.Period, 1).LastDayOfMont().FirstHour();
 
         //sonraki aya damgalama çekilirken bir onceki ayda beratta kapsanmayan son gün için defter yükleniyor olup olmadığının kontrolü yapılır
-        if (eLedger.Divisions.OrderByDescending(x => x.PeriodCoveredEnd).First().PeriodCoveredEnd.Date.FirstHour() != lastBeratMonthBeginHour)
+        if (eLedger.Divisions.OrderByDescending(x => x.PeriodCoveredEnd).First().PeriodCoveredEnd.Date.FirstHour() != monthLastDay)
         {
             // Reported as a validation failure so the caller shows it against the period start
             // field.

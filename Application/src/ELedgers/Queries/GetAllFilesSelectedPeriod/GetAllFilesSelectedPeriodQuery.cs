@@ -65,10 +65,10 @@ public class GetAllFilesSelectedPeriodQueryHandler : IRequestHandler<GetAllFiles
         // The period archive is fetched before the account list, so a missing account or branch is
         // only detected after the download.
         var zipContent = await client.GetAllFilesSelectedPeriodAsync(request.AccountInformationId, request.AccountInformationBranchId, request.Year, request.Period, cancellationToken);
-        var list = await client.GetAccountInformationsAsync(cancellationToken);
+        var accountInformations = await client.GetAccountInformationsAsync(cancellationToken);
         // First throws InvalidOperationException when the id is absent from the returned list; the
         // same holds for the branch below.
-        var accountInformation = list.First(x => x.Id ==  request.AccountInformationId);
+        var accountInformation = accountInformations.First(x => x.Id ==  request.AccountInformationId);
         
         var branch = accountInformation.Branches.First( x => x.Id == request.AccountInformationBranchId);
 
