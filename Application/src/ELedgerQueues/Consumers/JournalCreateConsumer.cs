@@ -103,15 +103,15 @@ public class JournalCreateConsumer : IConsumer<ELedgerQueueReadedAndAnalyzedInte
 
                         var journalDocument = branch.GetELedgerDocument(contextRef.journal_context, account, accountants, periodCoveredStart, periodCoveredEnd, uniqueIdStr);
 
-                        foreach (var entryNumber in entryNumberGrouped)
+                        foreach (var entryLines in entryNumberGrouped)
                         {
-                            var itemELedger = entryNumber.First();
+                            var headerLine = entryLines.First();
                             // Totals are rounded to 2 decimals only for the entry header; the
                             // division totals below use the unrounded sums.
-                            var totalDebit = Math.Round(entryNumber.Where(x => x.DebitCreditType == "D").Sum(x => x.Amount), 2);
-                            var totalCredit = Math.Round(entryNumber.Where(x => x.DebitCreditType == "C").Sum(x => x.Amount), 2);
-                            var entryHeader = itemELedger.GetJournalEntryHeader(branch, totalDebit, totalCredit);
-                            foreach (var item in entryNumber)
+                            var totalDebit = Math.Round(entryLines.Where(x => x.DebitCreditType == "D").Sum(x => x.Amount), 2);
+                            var totalCredit = Math.Round(entryLines.Where(x => x.DebitCreditType == "C").Sum(x => x.Amount), 2);
+                            var entryHeader = headerLine.GetJournalEntryHeader(branch, totalDebit, totalCredit);
+                            foreach (var item in entryLines)
                             {
                                 partLineNumber++;
                                 entryHeader.EntryDetail.Add(item.GetJournalEntryDetail(partLineNumber));
