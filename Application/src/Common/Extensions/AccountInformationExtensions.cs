@@ -14,7 +14,7 @@ namespace Briravan.ELedger.Desktop.Application.Common.Extensions
     public static class AccountInformationExtensions
     {
         /// <summary>
-        /// Builds the XBRL ledger document for one branch; contextRef decides the ledger kind, AC
+        /// Builds the XBRL ledger document for one branch; contextRef decides the ledger kind, journal_context
         /// giving the journal (yevmiyedefter) and any other value the general ledger (buyukdefter),
         /// and it is stamped on every element so all facts point at the same context.
         /// </summary>

@@ -88,7 +88,7 @@ public static class ELedgerBaseLineJournalExtensions
         // Optional parts (sub-account, document type, description, number, date, payment method)
         // are left null when their source is null or empty, so they are omitted rather than
         // written blank. Any DebitCreditType other than exactly "D", including null or lowercase
-        // "d", is written as side A. The document reference is always the entry number, and the
+        // "d", is written as side C. The document reference is always the entry number, and the
         // posting date always equals the entry date.
         EntryDetail entryDetail = new()
         {
